@@ -3,7 +3,6 @@ using ValroDor;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LibVLCSharp.Forms.Shared;
-using Plugin.InputKit.Shared.Helpers;
 using Plugin.LocalNotifications;
 using System.Net.Http;
 

@@ -19,10 +19,10 @@ namespace ValroDor
         {
             try
             {
-                // The VLC view is added to MainStack and the status spans are added to
-                // Error_Label, so both must exist once InitializeComponent has run.
-                InitializeVLC();
+                // InitializeComponent runs first, so MainStack and Error_Label exist when the
+                // VLC view and the status spans are added to them.
                 InitializeComponent();
+                InitializeVLC();
                 // Resets the shared camera counter when the page is built. OnAppearing resets it
                 // again every time the page is shown.
                 RarkTower.tripAutoCloseCamera = 0;

@@ -36,6 +36,36 @@ namespace ValroDor
         Label Camera_Label;
         Label Broad_Label;
 
+        // Reading state shared by the parts of the page: the 4 s reading timer, whether it is
+        // held, the orders waiting for the control system's answer and what the last read found.
+        System.Threading.Timer TTimer;
+        bool Stop_Program_Reading;
+        int NoTry;
+        bool Cancel_Requested;
+        int can_request_time_out;
+        bool Park_Exit_Order_Requested_P1;
+        bool Park_Exit_Order_Requested_P2;
+        bool Exit_Order_Requested;
+        int Park_Exit_Order_time_out;
+        bool Number_Found_P1;
+        bool Number_Found_P2;
+        int read_count_1;
+        int read_count_2;
+        bool Read_finished;
+        bool Order_Starts;
+        bool read_result;
+        bool onetime;
+        bool onStart;
+        bool Scrolled;
+        bool Another_Order_InProcess_P1;
+        bool Another_Order_InProcess_P2;
+        bool Message_appeared;
+        bool Display_Sound_Message;
+        public static bool Car_Retrieval_Reminder;
+        static int server_number;
+        static MediaSettings settings_0;
+        static MediaSettings settings_1;
+
                                                         // #rgn 005  Page layout
         private void InitializeComponent()
         {

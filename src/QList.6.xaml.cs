@@ -9,10 +9,8 @@ using Vapolia.Lib.Ui;
 
 namespace ValroDor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QList : ContentPage
     {
-        ActivityIndicator activity;
         /// <summary>
         /// Builds and shows a modal page with two camera feeds and returns a task that completes
         /// with "Start_QR_4" when either feed is tapped. The modal push is not awaited, so this
@@ -21,6 +19,7 @@ namespace ValroDor
         public static Task<string> Camera_Stream(INavigation navigation)
         {
             var tcs = new TaskCompletionSource<string>();
+            CameraViewer viewer = new CameraViewer { navigation = navigation, tcs = tcs };
             bool Playing_1 = false, Playing_2 = false;
 
             ActivityIndicator activity = new ActivityIndicator();
@@ -92,7 +91,7 @@ namespace ValroDor
             VideoView0.BackgroundColor = Color.RoyalBlue;
 
             Button ParkButton = new Button { Text = "Parking 1", TextColor = Color.White, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.RoyalBlue };
-            ParkButton.Clicked += ParkButton_Clicked;
+            ParkButton.Clicked += viewer.Camera1_Clicked;
 
             LibVLCSharp.Forms.Shared.VideoView VideoView1 = new LibVLCSharp.Forms.Shared.VideoView
             {
@@ -105,13 +104,13 @@ namespace ValroDor
             VideoView1.BackgroundColor = Color.Crimson;
 
             Button ParkButton1 = new Button { Text = "Parking 2", TextColor = Color.White, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Crimson };
-            ParkButton1.Clicked += ParkButton1_Clicked;
+            ParkButton1.Clicked += viewer.Camera2_Clicked;
 
             StackLayout all = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { VideoView0, VideoView1 } };
             Frame framePark = new Frame { Content = all, Padding = 1 };
 
             Button Exit = new Button { Text = "Exit", TextColor = Color.White, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Gray };
-            Exit.Clicked += Exit_Clicked;
+            Exit.Clicked += viewer.Close_Clicked;
 
             Frame frame_0 = new Frame { Content = activity, Padding = 0 };
 
@@ -123,9 +122,18 @@ namespace ValroDor
                 Orientation = StackOrientation.Vertical, Children = { Lab, framePark, st3, frame0, frame1, st2, st4 } };
 
             ContentPage page = new ContentPage { Content = st };
+            viewer.activity = activity;
+            viewer.VideoView0 = VideoView0;
+            viewer.VideoView1 = VideoView1;
+            viewer.address_Entry_1 = address_Entry_1;
+            viewer.address_Entry_2 = address_Entry_2;
+            viewer._libvlc = _libvlc;
             // Pushing before the timer starts means the video views are already on a live page
             // when playback begins.
             navigation.PushModalAsync(page);
+            // The camera host is read first, and read again every 100 ms until the service
+            // answers, so the feeds below start on the configured host.
+            Device.StartTimer(TimeSpan.FromMilliseconds(100), viewer.Read_Configuration);
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -153,10 +161,10 @@ namespace ValroDor
                                 settings_0 = new MediaSettings();
                                 settings_0.Load_RTSP_Settings();
 
-                                // new Uri needs the whole entry text to parse as an absolute URI.
-                                // If it does not, the exception is raised inside this timer
-                                // callback.
-                                var media_0 = new Media(_libvlc, new Uri(address_Entry_1.Text), settings_0.RTSP_Settings());
+                                // The feed is the camera's RTSP address on the entry's host, as the
+                                // Parking buttons build it, on a player made for this view.
+                                var media_0 = new Media(_libvlc, "rtsp://admin:CAMERA_PASSWORD@" + address_Entry_1.Text + "/cam/realmonitor?channel=1&subtype=1", FromType.FromLocation, settings_0.RTSP_Settings());
+                                if (VideoView0.MediaPlayer == null) { VideoView0.MediaPlayer = new MediaPlayer(_libvlc); }
                                 VideoView0.MediaPlayer.Play(media_0);
                                 Playing_1 = true;
                             }
@@ -175,7 +183,8 @@ namespace ValroDor
                                 settings_1 = new MediaSettings();
                                 settings_1.Load_RTSP_Settings();
 
-                                var media_1 = new Media(_libvlc, new Uri(address_Entry_2.Text), settings_1.RTSP_Settings());
+                                var media_1 = new Media(_libvlc, "rtsp://admin:CAMERA_PASSWORD@" + address_Entry_2.Text + "/cam/realmonitor?channel=1&subtype=1", FromType.FromLocation, settings_1.RTSP_Settings());
+                                if (VideoView1.MediaPlayer == null) { VideoView1.MediaPlayer = new MediaPlayer(_libvlc); }
                                 VideoView1.MediaPlayer.Play(media_1);
                                 Playing_2 = true;
                             }

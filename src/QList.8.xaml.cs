@@ -14,7 +14,6 @@ using System.Collections.Generic;
 
 namespace ValroDor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QList : ContentPage
     {
         async void Show_File_list()
@@ -324,6 +323,7 @@ namespace ValroDor
                     if (chk_2.IsChecked)
                     {
                         chk_1.IsChecked = false;
+                        if (await DisplayAlert("Alert", "Monthly Orders data will take sometime to load, do you want to proceed ?", "Yes", "No") != true) { return; }
                         activity.IsEnabled = true;
                         activity.IsRunning = true;
                         activity.IsVisible = true;
@@ -342,6 +342,8 @@ namespace ValroDor
                         {
                             try
                             {
+                                Total_Parks = 0;
+                                Total_Exits = 0;
                                 string[] lines = new string[4];
 
                                 MyWebClient client_1 = new MyWebClient();
@@ -402,6 +404,8 @@ namespace ValroDor
                                             lines[3] = lines[3].Replace("=", "");
 
                                             dt_2.Rows.Add(lines);
+                                            if ((lines[3].Contains("Park_P1")) || (lines[3].Contains("Park_P2"))) { Total_Parks = Total_Parks + 1; }
+                                            if ((lines[3].Contains("Exit"))) { Total_Exits = Total_Exits + 1; }
                                         }
                                     }
 

@@ -12,6 +12,7 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using System.Timers;
 using Plugin.InputKit.Shared.Controls;
+using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using ValroDor;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
@@ -138,7 +139,7 @@ namespace ValroDor
             ////*************
             All_Users_Label.GestureRecognizers.Add(new TapGestureRecognizer()
             {
-                Command = new Command(Open_All_Users_Win)
+                Command = new Command(Show_File_list)
             });
 
             ////*************
