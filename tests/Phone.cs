@@ -65,6 +65,7 @@ namespace ValroDor.Tests
             if (Directory.Exists(CarPark.Root))
                 Directory.Delete(CarPark.Root, true);
             CopyFolder(Path.Combine(AppContext.BaseDirectory, "data"), CarPark.Data);
+            Directory.CreateDirectory(Path.Combine(CarPark.Root, "phone"));
             lock (CarPark.Crashes) CarPark.Crashes.Clear();
             carPark.Serve(true);
         }
