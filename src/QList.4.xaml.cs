@@ -415,7 +415,7 @@ namespace ValroDor
 
                                         }
 
-                                        if (data[3].Contains("St_R") == true || data[3].Contains("Ca_R") == true)
+                                        if (midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") == true || midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") == true)
                                         {
                                             if (Cancel_Requested == true && midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
                                             {
@@ -460,12 +460,12 @@ namespace ValroDor
                                         }
 
 
-                                        if (data[3].Contains("Ca_R") != true && data[3].Contains("St_R") != true && data[2].Contains("PARK") != true && midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
+                                        if (midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") != true && data[2].Contains("PARK") != true && midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
                                         {
                                             store_status_1 = "Not_Started";
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && data[3].Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_1 == false)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_1 == false)
                                         {
                                             cntr_1 = cntr_1 + 1;
                                         }
@@ -474,7 +474,7 @@ namespace ValroDor
                                             well_data_1 = true;
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && data[3].Contains("St_R") == true && data[2].Contains("EXIT") == true)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") == true && data[2].Contains("EXIT") == true)
                                         {
                                             Another_Order_InProcess_P1 = true;
                                         }
@@ -704,12 +704,12 @@ namespace ValroDor
 
                                         }
 
-                                        if (data[3].Contains("Ca_R") != true && data[3].Contains("St_R") != true && data[2].Contains("PARK") != true && midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
+                                        if (midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") != true && data[2].Contains("PARK") != true && midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
                                         {
                                             store_status_2 = "Not_Started";
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && data[3].Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_2 == false)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_2 == false)
                                         {
                                             cntr_2 = cntr_2 + 1;
                                         }
@@ -718,7 +718,7 @@ namespace ValroDor
                                             well_data_2 = true;
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && data[3].Contains("St_R") == true && data[2].Contains("EXIT") == true)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") == true && data[2].Contains("EXIT") == true)
                                         {
                                             Another_Order_InProcess_P2 = true;
                                         }

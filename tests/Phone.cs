@@ -67,6 +67,10 @@ namespace ValroDor.Tests
             CopyFolder(Path.Combine(AppContext.BaseDirectory, "data"), CarPark.Data);
             Directory.CreateDirectory(Path.Combine(CarPark.Root, "phone"));
             lock (CarPark.Crashes) CarPark.Crashes.Clear();
+            Xamarin.Essentials.Launcher.Opened.Clear();
+            Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played.Clear();
+            Plugin.Vibrate.CrossVibrate.Vibrations.Clear();
+            Plugin.LocalNotifications.CrossLocalNotifications.Scheduled.Clear();
             carPark.Serve(true);
         }
 
@@ -131,6 +135,19 @@ namespace ValroDor.Tests
 
         protected static void Click(Button button) => OnMain(() => ((IButtonController)button).SendClicked());
 
+        /// <summary>Signs the user in from the saved user data and waits for QList's first read,
+        /// which offers the order sheet once.</summary>
+        protected static QList OpenQList(string mobile = User, string name = UserName)
+        {
+            SaveUser(mobile, name);
+            StartApp();
+            WaitFor(() => Platform.App.MainPage is QList, what: "QList");
+            WaitFor(() => Alerted("Please Select Order:"), what: "the first read");
+            return (QList)Platform.App.MainPage;
+        }
+
+        protected static string[] Cells(Grid grid) => Query(() => grid.Children.OfType<Label>().Select(l => l.Text).ToArray());
+
         protected static string Outbox => Read("outbox.txt");
 
         protected static string Requests => Read("requests.log");
@@ -141,6 +158,27 @@ namespace ValroDor.Tests
         {
             string path = Path.Combine(CarPark.Data, table + ".tsv");
             File.WriteAllLines(path, new[] { File.ReadLines(path).First() }.Concat(rows));
+        }
+
+        protected static void Edit(string table, string from, string to)
+        {
+            string path = Path.Combine(CarPark.Data, table + ".tsv");
+            File.WriteAllText(path, File.ReadAllText(path).Replace(from, to));
+        }
+
+        protected static string Rows(string table) => Read(table + ".tsv");
+
+        protected static byte[] Resource(string name)
+        {
+            var stream = new MemoryStream();
+            typeof(App).Assembly.GetManifestResourceStream(name).CopyTo(stream);
+            return stream.ToArray();
+        }
+
+        protected static bool Played(string sound)
+        {
+            lock (Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played)
+                return Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played.Any(p => p.SequenceEqual(Resource(sound)));
         }
 
         protected static void AddRow(string table, string row) => File.AppendAllLines(Path.Combine(CarPark.Data, table + ".tsv"), new[] { row });

@@ -34,7 +34,6 @@ namespace ValroDor.Tests
         [Fact]
         public void Listed_user_signs_up_with_the_PIN_from_the_SMS_and_lands_on_QList()
         {
-            int played = CrossSimpleAudioPlayer.Played.Count;
             OpenSignUp();
             SignUp("0" + User);
             WaitFor(() => Control<Entry>("Entry_PIN").IsVisible && Outbox.Contains("SMS to 971" + User), what: "the PIN");
@@ -50,7 +49,7 @@ namespace ValroDor.Tests
             Assert.Equal(User + UserName, File.ReadAllText(Path.Combine(LocalFolder, "UserDataFolder", "UserData.txt")));
             Assert.True(Alerted("Congrats " + UserName + ", You are registered."));
             Assert.True(Alerted("WELCOME TO RENRARIX TOWER: CAR PARK"));
-            Assert.Equal(Resource("ValroDor.WelcomeMessage.mp3"), CrossSimpleAudioPlayer.Played.Skip(played).First());
+            Assert.True(Played("ValroDor.WelcomeMessage.mp3"));
             Assert.Contains("subject=RenraRix Tower App New User Registered: " + User, Outbox);
             Assert.Contains("App_Users=App_Users&Name=" + UserName + "&Mobile_No=" + User, Requests);
         }
@@ -108,13 +107,6 @@ namespace ValroDor.Tests
             WaitFor(() => !info.IsVisible, 12);
             Tap(Control<Label>("Info_Label"));
             Assert.Contains(new System.Uri("http://www.parking-operator.example/"), Launcher.Opened);
-        }
-
-        static byte[] Resource(string name)
-        {
-            var stream = new MemoryStream();
-            typeof(App).Assembly.GetManifestResourceStream(name).CopyTo(stream);
-            return stream.ToArray();
         }
     }
 }
