@@ -232,11 +232,14 @@ public class Pages
     }
 
     /// <summary>Sets one field of the Online_Users row of that number, adding the row if it is missing.</summary>
+    // Only the daily count adds a missing app user (with its count); the others update one.
     void OnlineUser(string mob, string name, string col, string value) => db.Change("Online_Users", t =>
     {
-        var row = t.Rows.FirstOrDefault(r => t.Get(r, "Mobile_No") == mob)
-            ?? t.Add(("Name", name), ("Mobile_No", mob), ("Last_Seen", Now("dd/MM/yyyy 'at' HH:mm:ss")));
-        t.Set(row, col, value);
+        var row = t.Rows.FirstOrDefault(r => t.Get(r, "Mobile_No") == mob);
+        if (row == null && col == "count_uses_daily")
+            row = t.Add(("Name", name), ("Mobile_No", mob), ("Last_Seen", Now("dd/MM/yyyy 'at' HH:mm:ss")));
+        if (row != null)
+            t.Set(row, col, value);
         return row;
     });
 }
