@@ -274,11 +274,11 @@ namespace ValroDor
                                             {
                                                 if (En_Ar == true)
                                                 {
-                                                    data[3] = "-Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                    data[3] = "-Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                 }
                                                 else
                                                 {
-                                                    data[3] = "-السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                    data[3] = "-السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                 }
                                             }
                                             else
@@ -287,22 +287,22 @@ namespace ValroDor
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                     }
                                                 }
                                                 else
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minute");
+                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minute");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقيقة");
+                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقيقة");
                                                     }
                                                 }
 
@@ -320,11 +320,11 @@ namespace ValroDor
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "-*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                        data[3] = "-*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "-*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                        data[3] = "-*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                     }
                                                 }
                                                 else
@@ -333,22 +333,22 @@ namespace ValroDor
                                                     {
                                                         if (En_Ar == true)
                                                         {
-                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                         }
                                                         else
                                                         {
-                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                         }
                                                     }
                                                     else
                                                     {
                                                         if (En_Ar == true)
                                                         {
-                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minute");
+                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minute");
                                                         }
                                                         else
                                                         {
-                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقيقة");
+                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقيقة");
                                                         }
                                                     }
                                                 }
@@ -562,11 +562,11 @@ namespace ValroDor
                                             {
                                                 if (En_Ar == true)
                                                 {
-                                                    data[3] = "-Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                    data[3] = "-Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                 }
                                                 else
                                                 {
-                                                    data[3] = "-السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                    data[3] = "-السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                 }
                                             }
                                             else
@@ -575,22 +575,22 @@ namespace ValroDor
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                     }
                                                 }
                                                 else
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minute");
+                                                        data[3] = "Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minute");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقيقة");
+                                                        data[3] = "السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقيقة");
                                                     }
                                                 }
 
@@ -609,11 +609,11 @@ namespace ValroDor
                                                 {
                                                     if (En_Ar == true)
                                                     {
-                                                        data[3] = "-*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                        data[3] = "-*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                     }
                                                     else
                                                     {
-                                                        data[3] = "-*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                        data[3] = "-*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                     }
                                                 }
                                                 else
@@ -622,22 +622,22 @@ namespace ValroDor
                                                     {
                                                         if (En_Ar == true)
                                                         {
-                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minutes");
+                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minutes");
                                                         }
                                                         else
                                                         {
-                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقائق");
+                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقائق");
                                                         }
                                                     }
                                                     else
                                                     {
                                                         if (En_Ar == true)
                                                         {
-                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} Minute");
+                                                            data[3] = "*Car Ready" + Environment.NewLine + " since " + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 Minute");
                                                         }
                                                         else
                                                         {
-                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("{0} دقيقة");
+                                                            data[3] = "*السيارة جاهزة" + Environment.NewLine + "منذ" + DateTime.Now.TimeOfDay.Subtract(ready_time.TimeOfDay).TotalMinutes.ToString("0 دقيقة");
                                                         }
                                                     }
                                                 }

@@ -26,6 +26,7 @@ namespace ValroDor.Tests
             Assert.True(Played("ValroDor.CarReady.mp3"));
             Assert.Contains(TimeSpan.FromSeconds(1), CrossVibrate.Vibrations);
             WaitFor(() => Get<Label>(page, "Message_Label").Text == "Reminding after 30 Seconds...");
+            Assert.Contains("Car Ready\n since 0 Minute", Cells(Get<Grid>(page, "myGrid_1")).Select(c => c.Replace("\r", "")));
 
             Platform.Sleep();
             Platform.Sleep();
