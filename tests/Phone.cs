@@ -177,10 +177,9 @@ namespace ValroDor.Tests
 
         protected static bool Played(string sound)
         {
+            byte[] bytes = Resource(sound);
             lock (Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played)
-                return Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played.Any(p => p.SequenceEqual(Resource(sound)));
+                return Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Played.Any(p => p.SequenceEqual(bytes));
         }
-
-        protected static void AddRow(string table, string row) => File.AppendAllLines(Path.Combine(CarPark.Data, table + ".tsv"), new[] { row });
     }
 }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Plugin.SimpleAudioPlayer;
 using ValroDor.Phone;
 using Xamarin.Essentials;
 using Xamarin.Forms;
