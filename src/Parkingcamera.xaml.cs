@@ -256,9 +256,7 @@ namespace ValroDor
             try
             {
 
-                // This handler sets the same title as the Lift 1 handler, while the image and clip
-                // belong to lift 2.
-                Result_Title.Text = "Lobby - Lift 1";
+                Result_Title.Text = "Lobby - Lift 2";
                 Result_Label.Text = "يمكن للموظفين دخول المصعد2";//Staff only enter Lift-2
                 Result_Img.Source = "PTCl2.jpg";
                 StartPlayingClipAsync("lift2");

@@ -35,6 +35,7 @@ namespace ValroDor.Tests
             WaitFor(() => player.State == VLCState.Playing || player.State == VLCState.Ended, what: "the lobby clip playing");
 
             Click(Get<Button>(page, "P_B2"));
+            Assert.Equal("Lobby - Lift 2", Query(() => Get<Label>(page, "Result_Title").Text));
             Assert.EndsWith("Camera/lift2.mp4", player.Media.Mrl);
             Assert.Equal("PTCl2.jpg", Query(() => ((FileImageSource)Get<Image>(page, "Result_Img").Source).File));
             Click(Get<Button>(page, "P_C"));
