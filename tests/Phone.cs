@@ -79,15 +79,19 @@ namespace ValroDor.Tests
             lock (CarPark.Crashes) Assert.Empty(CarPark.Crashes);
         }
 
+        // Every QList shown keeps reading until it is stopped, one that another QList replaced too.
+        static readonly List<QList> Shown = new List<QList>();
+
         static void StopOldApp()
         {
-            if (Platform.App?.MainPage is QList old)
+            foreach (QList old in Shown)
                 Platform.Invoke(() =>
                 {
                     Set(old, "Stop_Program_Reading", true);
                     Get<System.Threading.Timer>(old, "TTimer")?.Dispose();
                     return 0;
                 });
+            Shown.Clear();
         }
 
         static void CopyFolder(string from, string to)
@@ -105,7 +109,12 @@ namespace ValroDor.Tests
             File.WriteAllText(Path.Combine(LocalFolder, "UserDataFolder", "UserData.txt"), mobile + name);
         }
 
-        protected static void StartApp() => Platform.Start(() => new App());
+        protected static void StartApp() => Platform.Start(() =>
+        {
+            var app = new App();
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage) && app.MainPage is QList page) Shown.Add(page); };
+            return app;
+        });
 
         /// <summary>Polls a condition on the main thread until it holds.</summary>
         protected static void WaitFor(Func<bool> condition, int seconds = 20, string what = null)
