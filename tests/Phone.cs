@@ -82,17 +82,15 @@ namespace ValroDor.Tests
         // Every QList shown keeps reading until it is stopped, one that another QList replaced too.
         static readonly List<QList> Shown = new List<QList>();
 
-        static void StopOldApp()
+        static void StopOldApp() => OnMain(() =>
         {
             foreach (QList old in Shown)
-                Platform.Invoke(() =>
-                {
-                    Set(old, "Stop_Program_Reading", true);
-                    Get<System.Threading.Timer>(old, "TTimer")?.Dispose();
-                    return 0;
-                });
+            {
+                Set(old, "Stop_Program_Reading", true);
+                Get<System.Threading.Timer>(old, "TTimer")?.Dispose();
+            }
             Shown.Clear();
-        }
+        });
 
         static void CopyFolder(string from, string to)
         {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Input;
 using LibVLCSharp.Forms.Shared;
 using Vapolia.Lib.Ui;
 using Xamarin.Forms;
@@ -24,10 +25,10 @@ namespace ValroDor.Phone
         {
             Console.WriteLine(Platform.Invoke(Print));
             string line;
-            while ((line = input.ReadLine()) != null)
+            while ((line = input.ReadLine()?.Trim()) != null)
             {
-                if (line.Trim().Length > 0)
-                    Console.WriteLine(Platform.Invoke(() => Command(line.Trim(), pages) ?? Print()));
+                if (line.Length > 0)
+                    Console.WriteLine(Platform.Invoke(() => Command(line, pages) ?? Print()));
             }
             Thread.Sleep(Timeout.Infinite);
         }
@@ -101,12 +102,10 @@ namespace ValroDor.Phone
         {
             if (view is Button button)
                 ((IButtonController)button).SendClicked();
-            else if (view is CheckBox box)
-                box.IsChecked = !box.IsChecked;
             else if (view.GestureRecognizers.OfType<TapGestureRecognizer>().LastOrDefault() is TapGestureRecognizer tap)
                 tap.SendTapped(view);
-            else if (Gesture.GetTapCommand(view) != null)
-                Gesture.GetTapCommand(view).Execute(null);
+            else if (Gesture.GetTapCommand(view) is ICommand command)
+                command.Execute(null);
             else
                 return "it takes no tap";
             return null;
