@@ -19,7 +19,7 @@ namespace ValroDor
     {
         public string VersionNumber = "";
         public string BuildNumber = "";
-        string sent_Pin = "";
+        string sent_Pin = "", sent_MobNo = "";
         protected override async void OnAppearing()
         {
             base.OnAppearing();
@@ -301,7 +301,7 @@ namespace ValroDor
             Device.StartTimer(new TimeSpan(0, 0, 3),
                             () =>
                             {
-                                if (Entry_PIN.Text == sent_Pin || Entry_PIN.Text == "<MASTER_PIN>")
+                                if ((Entry_PIN.Text == sent_Pin && Entry_Value.Text == sent_MobNo) || Entry_PIN.Text == "<MASTER_PIN>")
                                 {
                                     Check_if_Registered(Entry_Value.Text.Remove(0, 1));
 
@@ -352,13 +352,14 @@ namespace ValroDor
                 }
                 var ran_PIN = 200000 + (int)(BitConverter.ToUInt32(pinBytes, 0) % 799999);
                 var random_PIN = ran_PIN.ToString();
-                string Content = String.Format("Verify_User={0}&MobileNo_V={1}&PIN_V={2}", WebUtility.HtmlEncode("Verify_User"), WebUtility.HtmlEncode(MobNo), WebUtility.HtmlEncode(random_PIN));
+                string Content = String.Format("Verify_User={0}&MobileNo_V={1}&PIN_V={2}", WebUtility.UrlEncode("Verify_User"), WebUtility.UrlEncode(MobNo), WebUtility.UrlEncode(random_PIN));
 
                 var Re = ReT.UploadData("http://api.parking-operator.example/carpark/Verify_User.php", "POST", System.Text.Encoding.ASCII.GetBytes(Content));
                 var response = System.Text.Encoding.ASCII.GetString(Re);
                 if (response.Contains(MobNo + "Verify" + random_PIN))
                 {
                     sent_Pin = random_PIN;
+                    sent_MobNo = Entry_Value.Text;
                     PIN_Snet.IsVisible = true;
                     PIN_Snet_fr.IsVisible = true;
                     return true;
@@ -383,7 +384,7 @@ namespace ValroDor
                 Status_Label.Text = "Please Wait...";
                 WebClient ReT = new WebClient();
                 ReT.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                string Content = String.Format("Check_Registered={0}&MobileNo_R={1}", WebUtility.HtmlEncode("Check_Registered"), WebUtility.HtmlEncode(MobNo));
+                string Content = String.Format("Check_Registered={0}&MobileNo_R={1}", WebUtility.UrlEncode("Check_Registered"), WebUtility.UrlEncode(MobNo));
 
                 var Re = ReT.UploadData("http://api.parking-operator.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(Content));
                 var response = System.Text.Encoding.ASCII.GetString(Re);
@@ -486,7 +487,7 @@ namespace ValroDor
 
                              WebClient ReT_delete = new WebClient();
                              ReT_delete.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                             string Content_delete = String.Format("Delete_Registered={0}&MobileNo_R={1}", WebUtility.HtmlEncode("Delete_Registered"), WebUtility.HtmlEncode(MobNo));
+                             string Content_delete = String.Format("Delete_Registered={0}&MobileNo_R={1}", WebUtility.UrlEncode("Delete_Registered"), WebUtility.UrlEncode(MobNo));
 
                              var Re2 = ReT_delete.UploadData("http://api.parking-operator.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(Content_delete));
                              var response2 = System.Text.Encoding.ASCII.GetString(Re2);
@@ -497,11 +498,11 @@ namespace ValroDor
                              WebClient ReT_application = new WebClient();
                              ReT_application.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                              string Content_application = String.Format("App_Users={0}&Name={1}&Mobile_No={2}&Last_Seen={3}&count_uses_daily={4}",
-                                 WebUtility.HtmlEncode("App_Users"),
-                                 WebUtility.HtmlEncode(clientName),
-                                 WebUtility.HtmlEncode(MobNo),
-                                 WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} at {0:HH:mm:ss}", DateTime.Now)),
-                                 WebUtility.HtmlEncode("0/" + VersionNumber));
+                                 WebUtility.UrlEncode("App_Users"),
+                                 WebUtility.UrlEncode(clientName),
+                                 WebUtility.UrlEncode(MobNo),
+                                 WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} at {0:HH:mm:ss}", DateTime.Now)),
+                                 WebUtility.UrlEncode("0/" + VersionNumber));
 
                              var Re_application = ReT_application.UploadData("http://api.parking-operator.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(Content_application));
                              var response_app = System.Text.Encoding.ASCII.GetString(Re_application);
@@ -558,7 +559,7 @@ namespace ValroDor
 
                                      WebClient ReT_delete = new WebClient();
                                      ReT_delete.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                     string Content_delete = String.Format("Delete_Registered={0}&MobileNo_R={1}", WebUtility.HtmlEncode("Delete_Registered"), WebUtility.HtmlEncode(MobNo));
+                                     string Content_delete = String.Format("Delete_Registered={0}&MobileNo_R={1}", WebUtility.UrlEncode("Delete_Registered"), WebUtility.UrlEncode(MobNo));
 
                                      var Re2 = ReT_delete.UploadData("http://api.parking-operator.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(Content_delete));
                                      var response2 = System.Text.Encoding.ASCII.GetString(Re2);

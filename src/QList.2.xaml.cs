@@ -51,11 +51,11 @@ namespace ValroDor
 		}
 		private void P_C_Clicked(object sender, EventArgs e)
 		{
-			try
-			{
-				if (this.Stop_Program_Reading != true)
+			if (this.Stop_Program_Reading != true)
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                 {
-                    Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+                    try
                     {
                         Stop_Program_Reading = true;
 						if (P_C.Text == "Cancel Order" || P_C.Text == "إلغاء الطلب")
@@ -66,7 +66,7 @@ namespace ValroDor
 								this.P_C.Text = "Please Wait..";
 								MyWebClient Client = new MyWebClient();
 								Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-								string postData = string.Format("Cancel_Order={0}&MobileNo_C={1}&Cancel_Date={2}", WebUtility.HtmlEncode("Cancel_Order"), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)));
+								string postData = string.Format("Cancel_Order={0}&MobileNo_C={1}&Cancel_Date={2}", WebUtility.UrlEncode("Cancel_Order"), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)));
 								byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 								if (System.Text.Encoding.ASCII.GetString(HtmlResult).Contains(ClienMobileNumber + "Submitted"))
 								{
@@ -96,7 +96,7 @@ namespace ValroDor
 								this.P_C.Text = "Please Wait..";
 								MyWebClient Client = new MyWebClient();
 								Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.HtmlEncode("Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Or_Pa_1"), WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.HtmlEncode(ClienName));
+								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.UrlEncode("Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Or_Pa_1"), WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.UrlEncode(ClienName));
 								byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 								if (System.Text.Encoding.ASCII.GetString(HtmlResult).Contains(ClienMobileNumber + "Park_Order_P1_Submitted"))
 								{
@@ -125,7 +125,7 @@ namespace ValroDor
 								this.P_C.Text = "Please Wait..";
 								MyWebClient Client = new MyWebClient();
 								Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.HtmlEncode("Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Or_Pa_2"), WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.HtmlEncode(ClienName));
+								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.UrlEncode("Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Or_Pa_2"), WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.UrlEncode(ClienName));
 								byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 								if (System.Text.Encoding.ASCII.GetString(HtmlResult).Contains(ClienMobileNumber + "Park_Order_P2_Submitted"))
 								{
@@ -154,7 +154,7 @@ namespace ValroDor
 								this.P_C.Text = "Please Wait..";
 								MyWebClient Client = new MyWebClient();
 								Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.HtmlEncode("Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Or_Ex"), WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.HtmlEncode(ClienName));
+								string postData = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}", WebUtility.UrlEncode("Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Or_Ex"), WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)), WebUtility.UrlEncode(ClienName));
 								byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 								if (System.Text.Encoding.ASCII.GetString(HtmlResult).Contains(ClienMobileNumber + "Exit_Order_Submitted"))
 								{
@@ -179,54 +179,53 @@ namespace ValroDor
 								Stop_Program_Reading = false;
 							}
 						}
-                    });
-                }
+                    }
+                    catch (WebException ex)
+						{
+							TTimer.Change(Timeout.Infinite, Timeout.Infinite);
+							TTimer = new Timer(ScheduleWebRequest, null, 100, 4000);
+							Stop_Program_Reading = true;
+							if (NoTry < 4)
+							{
+								NoTry++;
+								Stop_Program_Reading = false;
+							}
+							else
+							{
+								NoTry = 0;
 
+			                    Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
+			                    {
+			                        if (En_Ar == true)
+			                        {
+			                            bool answer = await DisplayAlert("Alert", "Please Check Your Internet Connection.", "Exit", "Try Again");
+			                            if (answer == true)
+			                            {
+			                                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+			                            }
+			                            else
+			                            {
+			                                Stop_Program_Reading = false;
+			                            }
+			                        }
+			                        else
+			                        {
+			                            bool answer = await DisplayAlert("تنويه", "يرجى التحقق من أتصالك للأنترنت", "خروج من البرنامج", "المحاولة مجددا");
+			                            if (answer == true)
+			                            {
+			                                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+			                            }
+			                            else
+			                            {
+			                                Stop_Program_Reading = false;
+			                            }
+			                        }
+			                    });
+
+							}
+						}
+                });
             }
-			catch (WebException ex)
-			{
-				TTimer.Change(Timeout.Infinite, Timeout.Infinite);
-				TTimer = new Timer(ScheduleWebRequest, null, 100, 4000);
-				Stop_Program_Reading = true;
-				if (NoTry < 4)
-				{
-					NoTry++;
-					Stop_Program_Reading = false;
-				}
-				else
-				{
-					NoTry = 0;
-
-                    Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
-                    {
-                        if (En_Ar == true)
-                        {
-                            bool answer = await DisplayAlert("Alert", "Please Check Your Internet Connection.", "Exit", "Try Again");
-                            if (answer == true)
-                            {
-                                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                            }
-                            else
-                            {
-                                Stop_Program_Reading = false;
-                            }
-                        }
-                        else
-                        {
-                            bool answer = await DisplayAlert("تنويه", "يرجى التحقق من أتصالك للأنترنت", "خروج من البرنامج", "المحاولة مجددا");
-                            if (answer == true)
-                            {
-                                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                            }
-                            else
-                            {
-                                Stop_Program_Reading = false;
-                            }
-                        }
-                    });
-
-				}
-			}
 		}
 		protected override void OnAppearing()
 		{
@@ -251,7 +250,7 @@ namespace ValroDor
 						{
 							MyWebClient Client = new MyWebClient();
 							Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-							string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.HtmlEncode("Users_Tokens"), WebUtility.HtmlEncode(Device.RuntimePlatform), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode(p.Token ?? ""));
+							string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.UrlEncode("Users_Tokens"), WebUtility.UrlEncode(Device.RuntimePlatform), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(p.Token ?? ""));
 							byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store_Notifications.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 						}
 						catch (WebException ex)
@@ -266,7 +265,7 @@ namespace ValroDor
 					{
 						MyWebClient Client = new MyWebClient();
 						Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-						string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.HtmlEncode("Users_Tokens"), WebUtility.HtmlEncode(Device.RuntimePlatform), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode(CrossFirebasePushNotification.Current.Token ?? ""));
+						string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.UrlEncode("Users_Tokens"), WebUtility.UrlEncode(Device.RuntimePlatform), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(CrossFirebasePushNotification.Current.Token ?? ""));
 						byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store_Notifications.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
 					}
 					catch (WebException ex)
@@ -364,7 +363,7 @@ namespace ValroDor
 							Admin_Info[2] = midReturn(word, "- Type=", "-/");
 							Admin_Info[2] = Admin_Info[2].Replace("=", "");
 							Admin_Info[2] = Admin_Info[2].Replace("-", "");
-							if (Admin_Info[1].Contains(MobNo) && Admin_Info[2].Contains("admin"))
+							if (Admin_Info[1] == MobNo && Admin_Info[2].Contains("admin"))
 							{
 								Admin_Sign = true;
 								break;

@@ -17,12 +17,12 @@ namespace ValroDor
     {
         void Show_Order_Options()
         {
-            try
-            {
 
-                if (Stop_Program_Reading == false)
-                {
-                    Device.BeginInvokeOnMainThread(async () =>  {
+            if (Stop_Program_Reading == false)
+            {
+                Device.BeginInvokeOnMainThread(async () =>  {
+                    try
+                    {
 
                         Stop_Program_Reading = true;
                         if (this.P_C.Text == "Cancel Order" || this.P_C.Text == "إلغاء الطلب")
@@ -36,9 +36,9 @@ namespace ValroDor
                                 webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 string data = string.Format("Cancel_Order={0}&MobileNo_C={1}&Cancel_Date={2}",
 
-                                  WebUtility.HtmlEncode("Cancel_Order"),
-                                  WebUtility.HtmlEncode(this.ClienMobileNumber),
-                                  WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now))
+                                  WebUtility.UrlEncode("Cancel_Order"),
+                                  WebUtility.UrlEncode(this.ClienMobileNumber),
+                                  WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now))
                                   );
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
@@ -76,11 +76,11 @@ namespace ValroDor
                                 MyWebClient webClient = new MyWebClient();
                                 webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 string data = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}",
-                                  WebUtility.HtmlEncode("Park_Exit_Order"),
-                                  WebUtility.HtmlEncode(this.ClienMobileNumber),
-                                  WebUtility.HtmlEncode("Or_Pa_1"),
-                                  WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
-                                  WebUtility.HtmlEncode(this.ClienName)
+                                  WebUtility.UrlEncode("Park_Exit_Order"),
+                                  WebUtility.UrlEncode(this.ClienMobileNumber),
+                                  WebUtility.UrlEncode("Or_Pa_1"),
+                                  WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
+                                  WebUtility.UrlEncode(this.ClienName)
                                   );
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
@@ -112,11 +112,11 @@ namespace ValroDor
                                 MyWebClient webClient = new MyWebClient();
                                 webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 string data = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}",
-                                  WebUtility.HtmlEncode("Park_Exit_Order"),
-                                  WebUtility.HtmlEncode(this.ClienMobileNumber),
-                                  WebUtility.HtmlEncode("Or_Pa_2"),
-                                  WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
-                                  WebUtility.HtmlEncode(this.ClienName)
+                                  WebUtility.UrlEncode("Park_Exit_Order"),
+                                  WebUtility.UrlEncode(this.ClienMobileNumber),
+                                  WebUtility.UrlEncode("Or_Pa_2"),
+                                  WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
+                                  WebUtility.UrlEncode(this.ClienName)
                                   );
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
@@ -146,11 +146,11 @@ namespace ValroDor
                                 MyWebClient webClient = new MyWebClient();
                                 webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 string data = string.Format("Park_Exit_Order={0}&MobileNo_C={1}&Order_Type={2}&Order_Date={3}&Name={4}",
-                                  WebUtility.HtmlEncode("Park_Exit_Order"),
-                                  WebUtility.HtmlEncode(this.ClienMobileNumber),
-                                  WebUtility.HtmlEncode("Or_Ex"),
-                                  WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
-                                  WebUtility.HtmlEncode(this.ClienName)
+                                  WebUtility.UrlEncode("Park_Exit_Order"),
+                                  WebUtility.UrlEncode(this.ClienMobileNumber),
+                                  WebUtility.UrlEncode("Or_Ex"),
+                                  WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} {0:HH:mm:ss}", DateTime.Now)),
+                                  WebUtility.UrlEncode(this.ClienName)
                                   );
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
@@ -182,54 +182,53 @@ namespace ValroDor
 
                            
                         }
-                    });
+                    }
+                    catch (WebException tt)
+                    {
 
-                }
-             
-            }
-            catch (WebException tt)
-            {
-
-                TTimer.Change(-1, -1);
-                TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
-                Stop_Program_Reading = true;
-                if (NoTry < 4)
-                {
-
-                    NoTry += 1;
-                    Stop_Program_Reading = false;
-                }
-                else
-                {
-                    NoTry = 0;
-                    Device.BeginInvokeOnMainThread(async () =>{
-                        if(En_Ar == true)
+                        TTimer.Change(-1, -1);
+                        TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
+                        Stop_Program_Reading = true;
+                        if (NoTry < 4)
                         {
-                           var res = await DisplayAlert("Alert","Please Check Your Internet Connection.","Exit", "Try Again");
-                           if (res == true)
-                           {
-                                Process.GetCurrentProcess().CloseMainWindow();
-                           }
-                           else
-                           {
-                                Stop_Program_Reading = false;
-                           }
+
+                            NoTry += 1;
+                            Stop_Program_Reading = false;
                         }
                         else
                         {
-                           var res = await DisplayAlert("تنويه", "يرجى التحقق من أتصالك للأنترنت", "خروج من البرنامج", "المحاولة مجددا");
-                           if (res == true)
-                           {
-                               Process.GetCurrentProcess().CloseMainWindow();
-                           }
-                           else
-                           {
-                                Stop_Program_Reading = false;
-                           }
-                        }
-                    });
+                            NoTry = 0;
+                            Device.BeginInvokeOnMainThread(async () =>{
+                                if(En_Ar == true)
+                                {
+                                   var res = await DisplayAlert("Alert","Please Check Your Internet Connection.","Exit", "Try Again");
+                                   if (res == true)
+                                   {
+                                        Process.GetCurrentProcess().CloseMainWindow();
+                                   }
+                                   else
+                                   {
+                                        Stop_Program_Reading = false;
+                                   }
+                                }
+                                else
+                                {
+                                   var res = await DisplayAlert("تنويه", "يرجى التحقق من أتصالك للأنترنت", "خروج من البرنامج", "المحاولة مجددا");
+                                   if (res == true)
+                                   {
+                                       Process.GetCurrentProcess().CloseMainWindow();
+                                   }
+                                   else
+                                   {
+                                        Stop_Program_Reading = false;
+                                   }
+                                }
+                            });
            
-                }
+                        }
+                    }
+                });
+
             }
         }
 

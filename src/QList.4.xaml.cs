@@ -449,8 +449,8 @@ namespace ValroDor
                                                 wc5.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                                 var paramString5 = string.Format("delete_Cancelled_Orders={0}&MobileNo_De={1}",
 
-                                                    WebUtility.HtmlEncode("delete_Cancelled_Orders"),
-                                                    WebUtility.HtmlEncode(ClienMobileNumber));
+                                                    WebUtility.UrlEncode("delete_Cancelled_Orders"),
+                                                    WebUtility.UrlEncode(ClienMobileNumber));
 
                                                 var response5 = wc5.UploadData("http://carpark-server.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(paramString5));
 
@@ -1927,8 +1927,8 @@ namespace ValroDor
                                 wc5.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 var paramString5 = string.Format("delete_Cancelled_Orders={0}&MobileNo_De={1}",
 
-                                    WebUtility.HtmlEncode("delete_Cancelled_Orders"),
-                                    WebUtility.HtmlEncode(ClienMobileNumber));
+                                    WebUtility.UrlEncode("delete_Cancelled_Orders"),
+                                    WebUtility.UrlEncode(ClienMobileNumber));
 
                                 var response5 = wc5.UploadData("http://carpark-server.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(paramString5));
 
@@ -1978,8 +1978,8 @@ namespace ValroDor
                                 wc5.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 var paramString5 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}",
 
-                                    WebUtility.HtmlEncode("delete_Park_Exit_Order"),
-                                    WebUtility.HtmlEncode(ClienMobileNumber));
+                                    WebUtility.UrlEncode("delete_Park_Exit_Order"),
+                                    WebUtility.UrlEncode(ClienMobileNumber));
 
                                 var response5 = wc5.UploadData("http://carpark-server.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(paramString5));
 
@@ -2031,8 +2031,8 @@ namespace ValroDor
                                 wc5.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                                 var paramString5 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}",
 
-                                    WebUtility.HtmlEncode("delete_Park_Exit_Order"),
-                                    WebUtility.HtmlEncode(ClienMobileNumber));
+                                    WebUtility.UrlEncode("delete_Park_Exit_Order"),
+                                    WebUtility.UrlEncode(ClienMobileNumber));
 
                                 var response5 = wc5.UploadData("http://carpark-server.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(paramString5));
 
@@ -2080,10 +2080,10 @@ namespace ValroDor
                         wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
                         var paramString = string.Format("App_Users_U={0}&Name={1}&Mobile_No={2}&Last_Seen={3}",
 
-                            WebUtility.HtmlEncode("App_Users_U"),
-                            WebUtility.HtmlEncode(ClienName),
-                            WebUtility.HtmlEncode(ClienMobileNumber),
-                            WebUtility.HtmlEncode(string.Format("{0:dd/MM/yyyy} at {0:HH:mm:ss}", DateTime.Now)));
+                            WebUtility.UrlEncode("App_Users_U"),
+                            WebUtility.UrlEncode(ClienName),
+                            WebUtility.UrlEncode(ClienMobileNumber),
+                            WebUtility.UrlEncode(string.Format("{0:dd/MM/yyyy} at {0:HH:mm:ss}", DateTime.Now)));
 
                         var response = wc.UploadData("http://carpark-server.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(paramString));
 

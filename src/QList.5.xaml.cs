@@ -152,7 +152,7 @@ namespace ValroDor
 
                                     MyWebClient wc2 = new MyWebClient();
                                     wc2.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData2 = string.Format("delete_Cancelled_Orders={0}&MobileNo_De={1}", WebUtility.HtmlEncode("delete_Cancelled_Orders"), WebUtility.HtmlEncode(ClienMobileNumber));
+                                    string stringData2 = string.Format("delete_Cancelled_Orders={0}&MobileNo_De={1}", WebUtility.UrlEncode("delete_Cancelled_Orders"), WebUtility.UrlEncode(ClienMobileNumber));
                                     var response2 = wc2.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData2));
 
                                     if (Encoding.ASCII.GetString(response2).Contains(ClienMobileNumber + "Deleted"))
@@ -163,7 +163,7 @@ namespace ValroDor
 
                                     MyWebClient wc3 = new MyWebClient();
                                     wc3.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.HtmlEncode("App_Users_P_E"), WebUtility.HtmlEncode(ClienName), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Cancel Order " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
+                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.UrlEncode("App_Users_P_E"), WebUtility.UrlEncode(ClienName), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Cancel Order " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
                                     var response3 = wc3.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData3));
                                     Encoding.ASCII.GetString(response3);
                                 }
@@ -283,7 +283,7 @@ namespace ValroDor
 
                                     MyWebClient wc2 = new MyWebClient();
                                     wc2.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.HtmlEncode("delete_Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber));
+                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.UrlEncode("delete_Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber));
                                     var response2 = wc2.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData2));
 
                                     if (Encoding.ASCII.GetString(response2).Contains(ClienMobileNumber + "Deleted"))
@@ -296,7 +296,7 @@ namespace ValroDor
 
                                     MyWebClient wc3 = new MyWebClient();
                                     wc3.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.HtmlEncode("App_Users_P_E"), WebUtility.HtmlEncode(ClienName), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Park_P1 at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
+                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.UrlEncode("App_Users_P_E"), WebUtility.UrlEncode(ClienName), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Park_P1 at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
                                     var response3 = wc3.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData3));
                                     Encoding.ASCII.GetString(response3);
                                 }
@@ -324,7 +324,7 @@ namespace ValroDor
 
                                     MyWebClient wc2 = new MyWebClient();
                                     wc2.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.HtmlEncode("delete_Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber));
+                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.UrlEncode("delete_Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber));
                                     var response2 = wc2.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData2));
 
                                     if (Encoding.ASCII.GetString(response2).Contains(ClienMobileNumber + "Deleted"))
@@ -337,7 +337,7 @@ namespace ValroDor
 
                                     MyWebClient wc3 = new MyWebClient();
                                     wc3.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.HtmlEncode("App_Users_P_E"), WebUtility.HtmlEncode(ClienName), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Park_P2 at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
+                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.UrlEncode("App_Users_P_E"), WebUtility.UrlEncode(ClienName), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Park_P2 at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
                                     var response3 = wc3.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData3));
                                     Encoding.ASCII.GetString(response3);
                                 }
@@ -457,7 +457,7 @@ namespace ValroDor
 
                                     MyWebClient wc2 = new MyWebClient();
                                     wc2.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.HtmlEncode("delete_Park_Exit_Order"), WebUtility.HtmlEncode(ClienMobileNumber));
+                                    string stringData2 = string.Format("delete_Park_Exit_Order={0}&MobileNo_De={1}", WebUtility.UrlEncode("delete_Park_Exit_Order"), WebUtility.UrlEncode(ClienMobileNumber));
                                     var response2 = wc2.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData2));
 
                                     if (Encoding.ASCII.GetString(response2).Contains(ClienMobileNumber + "Deleted"))
@@ -470,7 +470,7 @@ namespace ValroDor
 
                                     MyWebClient wc3 = new MyWebClient();
                                     wc3.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.HtmlEncode("App_Users_P_E"), WebUtility.HtmlEncode(ClienName), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode("Exit at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
+                                    string stringData3 = string.Format("App_Users_P_E={0}&Name={1}&Mobile_No={2}&P_E={3}", WebUtility.UrlEncode("App_Users_P_E"), WebUtility.UrlEncode(ClienName), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode("Exit at " + DateTime.Now.ToString("dd/MM/yyyy HH:mm")));
                                     var response3 = wc3.UploadData("http://carpark.example/carpark/Store.php", "POST", Encoding.ASCII.GetBytes(stringData3));
                                     Encoding.ASCII.GetString(response3);
                                 }

@@ -208,10 +208,10 @@ namespace ValroDor
             internal void Camera1_Start_Show()
             {
                 activity.IsEnabled = true; activity.IsRunning = true; activity.IsVisible = true;
-                VideoView1.IsEnabled = true;
-                VideoView0.IsEnabled = false;
-                VideoView1.IsVisible = true;
-                VideoView0.IsVisible = false;
+                VideoView0.IsEnabled = true;
+                VideoView1.IsEnabled = false;
+                VideoView0.IsVisible = true;
+                VideoView1.IsVisible = false;
             }
 
             internal bool Camera1_Start_Check()
@@ -255,10 +255,10 @@ namespace ValroDor
             internal void Camera2_Start_Show()
             {
                 activity.IsEnabled = true; activity.IsRunning = true; activity.IsVisible = true;
-                VideoView0.IsEnabled = true;
-                VideoView1.IsEnabled = false;
-                VideoView1.IsVisible = false;
-                VideoView0.IsVisible = true;
+                VideoView1.IsEnabled = true;
+                VideoView0.IsEnabled = false;
+                VideoView0.IsVisible = false;
+                VideoView1.IsVisible = true;
             }
 
             internal bool Camera2_Start_Check()

@@ -315,7 +315,6 @@ namespace ValroDor
                         P_B2.Text = "الموقف(2) ";
                         if (P_C.Text == "Park / Exit Order") { P_C.Text = "ركن/استعادة سيارتك"; }
                         if (P_C.Text == "Cancel Order") { P_C.Text = "إلغاء الطلب"; }
-                        P_C.Text = "ركن/استعادة سيارتك";
                         About_Label.Text = "من نحن";
                         Info_Label.Text = "المزيد";
                         Feedback_Label.Text = "شارك رأيك";
@@ -421,8 +420,6 @@ namespace ValroDor
                         string result = EditorEntry.Text;
                         if (result != "")
                         {
-                            Message.Text = "Your feedback has been submitted. Thank You.";
-
                             try
                             {
                                 MailMessage email = new MailMessage();
@@ -440,8 +437,9 @@ namespace ValroDor
                                 client.UseDefaultCredentials = false;
                                 client.Credentials = new System.Net.NetworkCredential("feedback@mail.example", "SMTP_PASSWORD");
                                 client.Send(email);
+                                Message.Text = "Your feedback has been submitted. Thank You.";
                             }
-                            catch (Exception ex) { }
+                            catch (Exception ex) { Message.Text = "Your feedback could not be sent, please try again."; }
 
                             Device.StartTimer(new TimeSpan(0, 0, 2), () =>
                             {
@@ -783,7 +781,7 @@ namespace ValroDor
                                                 var Sent_Device = "None";
                                                 MyWebClient myWebClient_3_Device = new MyWebClient();
                                                 myWebClient_3_Device.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                                byte[] data = myWebClient_3_Device.UploadData("http://server.example/carpark/Broadcast_Notification.php", "POST", Encoding.UTF8.GetBytes(string.Format("Broadcast={0}&MobileNo={1}&Message={2}&Device={3}&Type={4}", WebUtility.HtmlEncode("Broadcast"), WebUtility.HtmlEncode(Sent_Name), WebUtility.UrlEncode(result), WebUtility.UrlEncode(Sent_Device), WebUtility.UrlEncode(Noti_type))));
+                                                byte[] data = myWebClient_3_Device.UploadData("http://server.example/carpark/Broadcast_Notification.php", "POST", Encoding.UTF8.GetBytes(string.Format("Broadcast={0}&MobileNo={1}&Message={2}&Device={3}&Type={4}", WebUtility.UrlEncode("Broadcast"), WebUtility.UrlEncode(Sent_Name), WebUtility.UrlEncode(result), WebUtility.UrlEncode(Sent_Device), WebUtility.UrlEncode(Noti_type))));
                                                 string str = Encoding.ASCII.GetString(data);
                                                 if (str.Contains("Data Sent"))
                                                 {
@@ -852,13 +850,21 @@ namespace ValroDor
 
                                                         if (chk_1.IsChecked == true || chk_2.IsChecked == true || chk_3.IsChecked == true || chk_5.IsChecked == true)
                                                         {
-                                                            SmsWebClient myWebClient_3_Device = new SmsWebClient();
-                                                            myWebClient_3_Device.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                                                            byte[] data = myWebClient_3_Device.UploadData("http://server.example/carpark/Broadcast_Notification.php", "POST", Encoding.UTF8.GetBytes(string.Format("Broadcast={0}&MobileNo={1}&Message={2}&Device={3}&Type={4}", WebUtility.HtmlEncode("Broadcast"), WebUtility.HtmlEncode(Sent_Command), WebUtility.UrlEncode(result), WebUtility.UrlEncode(Sent_Device), WebUtility.UrlEncode(Noti_type))));
-                                                            string str = Encoding.ASCII.GetString(data);
-                                                            if (str.Contains("Data Sent"))
+                                                            try
                                                             {
-                                                                Message.Text = "Broadcast Notification has been sent.";
+                                                                SmsWebClient myWebClient_3_Device = new SmsWebClient();
+                                                                myWebClient_3_Device.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                                                                byte[] data = myWebClient_3_Device.UploadData("http://server.example/carpark/Broadcast_Notification.php", "POST", Encoding.UTF8.GetBytes(string.Format("Broadcast={0}&MobileNo={1}&Message={2}&Device={3}&Type={4}", WebUtility.UrlEncode("Broadcast"), WebUtility.UrlEncode(Sent_Command), WebUtility.UrlEncode(result), WebUtility.UrlEncode(Sent_Device), WebUtility.UrlEncode(Noti_type))));
+                                                                string str = Encoding.ASCII.GetString(data);
+                                                                if (str.Contains("Data Sent"))
+                                                                {
+                                                                    Message.Text = "Broadcast Notification has been sent.";
+                                                                }
+                                                            }
+                                                            catch (WebException ex)
+                                                            {
+                                                                Message.Text = "Faild sending...Please try again.";
+                                                                return;
                                                             }
                                                             await Navigation.PopPopupAsync(true);
 
@@ -956,7 +962,8 @@ namespace ValroDor
                 })
             });
 
-            Device.StartTimer(new TimeSpan(0, 0, 1), () =>
+            Func<bool> Daily_Check = null;
+            Device.StartTimer(new TimeSpan(0, 0, 1), Daily_Check = () =>
             {
                 try
                 {
@@ -1024,7 +1031,7 @@ namespace ValroDor
                     {
                         MyWebClient myWebClient_3 = new MyWebClient();
                         myWebClient_3.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                        byte[] buf_save = System.Text.Encoding.ASCII.GetBytes(string.Format("App_Users_Co={0}&Name={1}&Mobile_No={2}&count_uses_daily={3}", WebUtility.HtmlEncode("App_Users_Co"), WebUtility.HtmlEncode(ClienName), WebUtility.HtmlEncode(ClienMobileNumber), WebUtility.HtmlEncode(Count.ToString() + "/" + VersionNumber)));
+                        byte[] buf_save = System.Text.Encoding.ASCII.GetBytes(string.Format("App_Users_Co={0}&Name={1}&Mobile_No={2}&count_uses_daily={3}", WebUtility.UrlEncode("App_Users_Co"), WebUtility.UrlEncode(ClienName), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(Count.ToString() + "/" + VersionNumber)));
                         byte[] data_Online = myWebClient_3.UploadData("http://server.example/carpark/Store.php", "POST", buf_save);
                         string str_Online = Encoding.ASCII.GetString(data_Online);
 
@@ -1078,7 +1085,7 @@ namespace ValroDor
                                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
                                     Continue = false;
                                 }
-                                else { Continue = true; }
+                                else { Device.StartTimer(new TimeSpan(0, 0, 1), Daily_Check); }
                             }
                             else
                             {
@@ -1088,7 +1095,7 @@ namespace ValroDor
                                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
                                     Continue = false;
                                 }
-                                else { Continue = true; }
+                                else { Device.StartTimer(new TimeSpan(0, 0, 1), Daily_Check); }
                             }
                         });
 

@@ -135,12 +135,13 @@ namespace ValroDor
                 if (mPhoneNumber.Length > 8 && mPhoneNumber.IndexOf("5") == 0)
                 {
 
-                    if (Check_Valid_User(mPhoneNumber) == "Found")
+                    string valid = Check_Valid_User(mPhoneNumber);
+                    if (valid == "Found")
                     {
                         Application.Current.MainPage = new QList(mPhoneNumber, mClintName);
                     }
 
-                   else if (Check_Valid_User(mPhoneNumber) == "No")
+                   else if (valid == "No")
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {

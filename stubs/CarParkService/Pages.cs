@@ -16,7 +16,7 @@ public class Pages
     static readonly byte[] Png = Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"); // 1x1 white
 
-    /// <summary>The body's fields in their order: url-decoded, then HTML-decoded (the app HTML-encodes values).</summary>
+    /// <summary>The body's fields in their order, url-decoded.</summary>
     static List<KeyValuePair<string, string>> ParseForm(string body)
     {
         string Dec(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
@@ -24,7 +24,7 @@ public class Pages
         {
             int i = p.IndexOf('=');
             string k = i < 0 ? p : p[..i], v = i < 0 ? "" : p[(i + 1)..];
-            return new KeyValuePair<string, string>(Dec(k), WebUtility.HtmlDecode(Dec(v)));
+            return new KeyValuePair<string, string>(Dec(k), Dec(v));
         }).ToList();
     }
 
