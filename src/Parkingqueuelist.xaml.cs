@@ -55,6 +55,7 @@ namespace ValroDor
         bool Order_Starts;
         bool read_result;
         bool onetime;
+        bool Push_Events_Added;
         bool onStart;
         bool Scrolled;
         bool Another_Order_InProcess_P1;

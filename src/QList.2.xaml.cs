@@ -242,23 +242,26 @@ namespace ValroDor
             }
 			Device.StartTimer(TimeSpan.FromSeconds(1), () =>
 			{
-				CrossFirebasePushNotification.Current.OnTokenRefresh += (s, p) =>
+				if (Push_Events_Added == false)
 				{
-					if (p.Token != "")
+					CrossFirebasePushNotification.Current.OnTokenRefresh += (s, p) =>
 					{
-						try
+						if (p.Token != "")
 						{
-							MyWebClient Client = new MyWebClient();
-							Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-							string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.UrlEncode("Users_Tokens"), WebUtility.UrlEncode(Device.RuntimePlatform), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(p.Token ?? ""));
-							byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store_Notifications.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
-						}
-						catch (WebException ex)
-						{
+							try
+							{
+								MyWebClient Client = new MyWebClient();
+								Client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+								string postData = string.Format("Users_Tokens={0}&Platform={1}&MobileNo={2}&Token={3}", WebUtility.UrlEncode("Users_Tokens"), WebUtility.UrlEncode(Device.RuntimePlatform), WebUtility.UrlEncode(ClienMobileNumber), WebUtility.UrlEncode(p.Token ?? ""));
+								byte[] HtmlResult = Client.UploadData("http://carpark-service.example/carpark/Store_Notifications.php", "POST", System.Text.Encoding.ASCII.GetBytes(postData));
+							}
+							catch (WebException ex)
+							{
 
+							}
 						}
-					}
-				};
+					};
+				}
 				if (CrossFirebasePushNotification.Current.Token != "")
 				{
 					try
@@ -273,58 +276,62 @@ namespace ValroDor
 
 					}
 				}
-				CrossFirebasePushNotification.Current.OnNotificationReceived += (s, p) =>
+				if (Push_Events_Added == false)
 				{
-                    if (onetime == false)
-                    {
-                        foreach (var data in p.Data)
-                        {
-                            if ((data.Key ?? "").Contains("title") && string.Format("{0}", data.Value).Contains("RenraRix Tower: Car Park (Update)"))
-                            {
-                                Stop_Program_Reading = true;
-                                if (Device.RuntimePlatform == "iOS")
-                                {
-                                    Launcher.OpenAsync(new Uri("https://apps.apple.com/us/app/renrarix-tower-car-park/idAPP_STORE_ID"));
-									onetime = true;
-                                }
-                                if (Device.RuntimePlatform == "Android")
-                                {
-                                    Launcher.OpenAsync(new Uri("https://play.google.com/store/apps/details?id=APP_PACKAGE_ID"));
-									onetime = true;
-                                }
-                                Stop_Program_Reading = false;
-                            }
-                        }
-                    }
-				};
-				CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>
-				{
-					foreach (var data in p.Data)
+					CrossFirebasePushNotification.Current.OnNotificationReceived += (s, p) =>
 					{
-						if ((data.Key ?? "").Contains("title") && string.Format("{0}",data.Value).Contains("RenraRix Tower: Car Park (Update)"))
-						{
-							Stop_Program_Reading = true;
-							if (Device.RuntimePlatform == "iOS")
-							{
-								Launcher.OpenAsync(new Uri("https://apps.apple.com/us/app/renrarix-tower-car-park/idAPP_STORE_ID"));
-							}
-							if (Device.RuntimePlatform == "Android")
-							{
-								Launcher.OpenAsync(new Uri("https://play.google.com/store/apps/details?id=APP_PACKAGE_ID"));
-							}
-							Stop_Program_Reading = false;
-						}
-					}
-				};
-				CrossFirebasePushNotification.Current.OnNotificationAction += (s, p) =>
-				{
-					if (!string.IsNullOrEmpty(p.Identifier))
+	                    if (onetime == false)
+	                    {
+	                        foreach (var data in p.Data)
+	                        {
+	                            if ((data.Key ?? "").Contains("title") && string.Format("{0}", data.Value).Contains("RenraRix Tower: Car Park (Update)"))
+	                            {
+	                                Stop_Program_Reading = true;
+	                                if (Device.RuntimePlatform == "iOS")
+	                                {
+	                                    Launcher.OpenAsync(new Uri("https://apps.apple.com/us/app/renrarix-tower-car-park/idAPP_STORE_ID"));
+										onetime = true;
+	                                }
+	                                if (Device.RuntimePlatform == "Android")
+	                                {
+	                                    Launcher.OpenAsync(new Uri("https://play.google.com/store/apps/details?id=APP_PACKAGE_ID"));
+										onetime = true;
+	                                }
+	                                Stop_Program_Reading = false;
+	                            }
+	                        }
+	                    }
+					};
+					CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>
 					{
 						foreach (var data in p.Data)
 						{
+							if ((data.Key ?? "").Contains("title") && string.Format("{0}",data.Value).Contains("RenraRix Tower: Car Park (Update)"))
+							{
+								Stop_Program_Reading = true;
+								if (Device.RuntimePlatform == "iOS")
+								{
+									Launcher.OpenAsync(new Uri("https://apps.apple.com/us/app/renrarix-tower-car-park/idAPP_STORE_ID"));
+								}
+								if (Device.RuntimePlatform == "Android")
+								{
+									Launcher.OpenAsync(new Uri("https://play.google.com/store/apps/details?id=APP_PACKAGE_ID"));
+								}
+								Stop_Program_Reading = false;
+							}
 						}
-					}
-				};
+					};
+					CrossFirebasePushNotification.Current.OnNotificationAction += (s, p) =>
+					{
+						if (!string.IsNullOrEmpty(p.Identifier))
+						{
+							foreach (var data in p.Data)
+							{
+							}
+						}
+					};
+					Push_Events_Added = true;
+				}
 				return false;
 			});
 		}
@@ -354,7 +361,7 @@ namespace ValroDor
 					}
 					foreach (var word in filtered2)
 					{
-						if (word.Contains("MobileNo") || word.Contains("Name") || word.Contains("Type"))
+						if (word.Contains("MobileNo") && word.Contains("Name") && word.Contains("Type"))
 						{
 							Admin_Info[0] = midReturn(word, "Name=", "- MobileNo=");
 							Admin_Info[0] = Admin_Info[0].Replace("=", "");

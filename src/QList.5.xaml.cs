@@ -122,7 +122,7 @@ namespace ValroDor
 
                         foreach (var w in singleWordsArray1)
                         {
-                            if (w.Contains("MobileNo_C") || w.Contains("Ca_Status"))
+                            if (w.Contains("MobileNo_C") && w.Contains("Ca_Status"))
                             {
                                 wd[0] = midReturn(w, "MobileNo_C=", "- Ca_Status=");
                                 wd[0] = wd[0].Replace("=", "");
@@ -251,7 +251,7 @@ namespace ValroDor
 
                         foreach (var w in singleWordsArray1)
                         {
-                            if (w.Contains("MobileNo_C") || w.Contains("Park_Exit_Status") || w.Contains("Order_Date"))
+                            if (w.Contains("MobileNo_C") && w.Contains("Park_Exit_Status") && w.Contains("Order_Date"))
                             {
                                 wd[0] = midReturn(w, "MobileNo_C=", "- Park_Exit_Status=");
                                 wd[0] = wd[0].Replace("=", "");
@@ -425,7 +425,7 @@ namespace ValroDor
 
                         foreach (var w in singleWordsArray1)
                         {
-                            if (w.Contains("MobileNo_C") || w.Contains("Park_Exit_Status") || w.Contains("Order_Date"))
+                            if (w.Contains("MobileNo_C") && w.Contains("Park_Exit_Status") && w.Contains("Order_Date"))
                             {
                                 wd[0] = midReturn(w, "MobileNo_C=", "- Park_Exit_Status=");
                                 wd[0] = wd[0].Replace("=", "");

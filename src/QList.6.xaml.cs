@@ -142,7 +142,7 @@ namespace ValroDor
                 Debug.WriteLine("Now Run Frame Grabber");
             });
 
-            // This runs every second for as long as it keeps returning true. The Playing flags
+            // This runs every second until the page is closed (a feed tapped or Exit). The Playing flags
             // make sure each feed is started at most once, and a feed whose entry text is still
             // null is tried again on the next tick. Editing an entry after its feed has started
             // does not restart that feed.
@@ -191,11 +191,12 @@ namespace ValroDor
                         }
                     }
                 }
-                return true;
+                return !tcs.Task.IsCompleted;
             });
 
             Gesture.SetTapCommand(VideoView0, new Command(() =>
             {
+                if (tcs.Task.IsCompleted) { return; }
                 // server_number is set before the task completes, so code awaiting the task
                 // already sees which bay was chosen. Bay 1 is the left feed and bay 2 the right
                 // one.
@@ -209,6 +210,7 @@ namespace ValroDor
 
             Gesture.SetTapCommand(VideoView1, new Command(() =>
             {
+                if (tcs.Task.IsCompleted) { return; }
                 server_number = 2;
                 tcs.SetResult("Start_QR_4");
                 navigation.PopModalAsync();

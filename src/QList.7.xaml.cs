@@ -52,7 +52,8 @@ namespace ValroDor
             btnShows.Clicked += async (s, e) =>
             {
                 // The modal is popped before the task completes, so anyone awaiting the result
-                // resumes after the page is gone.
+                // resumes after the page is gone. The button takes one tap.
+                btnShows.IsEnabled = false;
                 await navigation.PopModalAsync();
                 tcs.SetResult(null); // cancelled
             };
@@ -90,8 +91,8 @@ namespace ValroDor
             myGrid_3.IsVisible = true;
             ScrollView Online_Users = new ScrollView() { HorizontalOptions = LayoutOptions.FillAndExpand };
 
-            // The spinner fills the scroll area until the first poll that finds an online user
-            // replaces it with the grid.
+            // The spinner fills the scroll area until the first parsed poll replaces it with the
+            // grid.
             Online_Users.Content = activity;
             int Num_Online_Users = 0;
             int total_App_users = 0;
@@ -101,10 +102,10 @@ namespace ValroDor
             
             bool Online_Users_Found= false;
 
-            // Fires every 2 seconds. Returning true keeps the timer repeating for as long as the
-            // app runs; closing the page does not stop it.
+            // Fires every 2 seconds until the page is closed.
             Device.StartTimer(new TimeSpan(0, 0, 2), () =>
             {
+                if (tcs.Task.IsCompleted) { return false; }
                 // The counters are reset on every tick, so the totals describe only the latest
                 // response.
                 Num_Online_Users = 0;
@@ -190,9 +191,9 @@ namespace ValroDor
                         Num_Online_Users = 0;
                         foreach (string result_row in All_Users)
                         {
-                            // A segment counts as a user record if it contains any one of these
-                            // keys. It does not need all four.
-                            if (result_row.Contains("Name") || result_row.Contains("Mobile_No")|| result_row.Contains("Last_Seen")||result_row.Contains("count_uses_daily"))
+                            // A segment counts as a user record only if it contains all four
+                            // keys.
+                            if (result_row.Contains("Name") && result_row.Contains("Mobile_No") && result_row.Contains("Last_Seen") && result_row.Contains("count_uses_daily"))
                             {
 
                                 element1[0] = ustring(result_row, "Name=", "- Mobile_No=");
@@ -237,10 +238,11 @@ namespace ValroDor
                                     }
                                 }
                                 // Only the number before the first '/' is added. For example,
-                                // "3/10" adds 3. Values without '/' add nothing.
-                                if (element1[3].Contains("/"))
+                                // "3/10" adds 3. Values without '/', or with no number before it,
+                                // add nothing.
+                                if (element1[3].Contains("/") && int.TryParse(element1[3].Remove(element1[3].IndexOf("/")), out int uses))
                                 {
-                                    num_access += int.Parse(element1[3].Remove(element1[3].IndexOf("/")));
+                                    num_access += uses;
                                 }
 
                                 if (DateTime.TryParseExact(element1[2],
@@ -251,12 +253,12 @@ namespace ValroDor
                                 {
 
 
-                                    // Only the times of day are compared; the date is ignored. For
-                                    // example, 10:00:05 against a current time of 10:00:20 gives
+                                    // The whole date and time are compared. For example,
+                                    // 10:00:05 against a current time of 10:00:20 today gives
                                     // 15 s, which counts as online. The absolute value also
                                     // accepts last-seen times up to 25 s ahead of the device
                                     // clock.
-                                    var TimeDifSpan = DateTime.Now.TimeOfDay.Subtract(outdate.TimeOfDay);
+                                    var TimeDifSpan = DateTime.Now.Subtract(outdate);
                                     if (Math.Abs(TimeDifSpan.TotalSeconds) <= 25) // فرق  اقل من 25 ثانيه تعتبر اون لاين
                                     {
                                         // The status cell shows "Online" in place of the
@@ -298,9 +300,9 @@ namespace ValroDor
 
                             }
                         }
-                        // The grid is rebuilt only when at least one user is online. Otherwise the
-                        // previous grid, or the spinner, stays on screen.
-                        if (Online_Users_Found)
+                        // The grid is rebuilt on every parsed response, so a user who went
+                        // offline leaves it; with no one online it holds the header alone.
+                        if (total_row > 0)
                         {
                             // Rows and children are cleared so that each tick rebuilds the grid
                             // from scratch instead of stacking onto the last one.

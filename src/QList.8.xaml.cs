@@ -186,7 +186,7 @@ namespace ValroDor
 
                                 foreach (var allLines__x_m in allLines__1)
                                 {
-                                    if (allLines__x_m.Contains("Sn") || allLines__x_m.Contains("Name") || allLines__x_m.Contains("MobileNo") || allLines__x_m.Contains("Order_Type"))
+                                    if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
                                     {
                                         lines[0] = ustring(allLines__x_m, "Sn=", "- Name=");
                                         lines[0] = lines[0].Replace("=","");
@@ -391,7 +391,7 @@ namespace ValroDor
 
                                     foreach (var allLines__x_m in allLines__1)
                                     {
-                                        if (allLines__x_m.Contains("Sn") || allLines__x_m.Contains("Name") || allLines__x_m.Contains("MobileNo") || allLines__x_m.Contains("Order_Type"))
+                                        if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
                                         {
                                             lines[0] = ustring(allLines__x_m, "Sn=", "- Name=");
                                             lines[0] = lines[0].Replace("=", "");

@@ -127,10 +127,12 @@ namespace ValroDor
 
             internal async void Close_Clicked(object s, EventArgs e)
             {
+                if (tcs.Task.IsCompleted) { return; }
+                ((Button)s).IsEnabled = false;
                 if (VideoView0.MediaPlayer != null) { VideoView0.MediaPlayer.Stop(); }
                 if (VideoView1.MediaPlayer != null) { VideoView1.MediaPlayer.Stop(); }
                 await navigation.PopModalAsync();
-                tcs.SetResult(null);
+                tcs.TrySetResult(null);
             }
 
             internal void Loading_Show()

@@ -988,7 +988,7 @@ namespace ValroDor
 
                         foreach (string line in lines)
                         {
-                            if (line.Contains("Name") || line.Contains("Mobile_No") || line.Contains("Last_Seen") || line.Contains("count_uses_daily"))
+                            if (line.Contains("Name") && line.Contains("Mobile_No") && line.Contains("Last_Seen") && line.Contains("count_uses_daily"))
                             {
                                 //Name
                                 str_array[0] = midReturn(line, "Name=", "- Mobile_No=");

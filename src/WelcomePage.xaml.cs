@@ -202,7 +202,7 @@ namespace ValroDor
 
                     foreach (string s in userdas)
                     {
-                        if (s.Contains("Name") || s.Contains("MobileNo") || s.Contains("MobileNoAlt"))
+                        if (s.Contains("Name") && s.Contains("MobileNo") && s.Contains("MobileNoAlt"))
                         {
                             dataArr[0] = midReturn(s, "Name=", "- MobileNo=");
                             dataArr[0] = dataArr[0].Replace("=", "");
