@@ -182,7 +182,7 @@ namespace ValroDor
                     }
                     catch (WebException ex)
 						{
-							TTimer.Change(Timeout.Infinite, Timeout.Infinite);
+							TTimer.Dispose();
 							TTimer = new Timer(ScheduleWebRequest, null, 100, 4000);
 							Stop_Program_Reading = true;
 							if (NoTry < 4)
@@ -496,7 +496,7 @@ namespace ValroDor
 			}
 			catch (WebException ex)
 			{
-				TTimer.Change(Timeout.Infinite, Timeout.Infinite);
+				TTimer.Dispose();
 				TTimer = new Timer(ScheduleWebRequest, null, 100, 4000);
 				Stop_Program_Reading = true;
 				if (NoTry < 4)

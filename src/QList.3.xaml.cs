@@ -186,7 +186,7 @@ namespace ValroDor
                     catch (WebException tt)
                     {
 
-                        TTimer.Change(-1, -1);
+                        TTimer.Dispose();
                         TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                         Stop_Program_Reading = true;
                         if (NoTry < 4)
@@ -390,7 +390,7 @@ namespace ValroDor
             catch (WebException tt)
             {
 
-                TTimer.Change(-1, -1);
+                TTimer.Dispose();
                 TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                 Stop_Program_Reading = true;
                 if (NoTry < 4)

@@ -2071,7 +2071,7 @@ namespace ValroDor
 
 
                 // Online_Refresh
-                if (DateTime.Now.Subtract(Online_Refresh).Seconds > 10)
+                if (DateTime.Now.Subtract(Online_Refresh).TotalSeconds > 10)
                 {
                     Online_Refresh = DateTime.Now;
                     if (Stop_Program_Reading == false)
@@ -2100,7 +2100,7 @@ namespace ValroDor
 
             catch (WebException e)
             {
-                TTimer.Change(-1, -1);
+                TTimer.Dispose();
                 TTimer = new System.Threading.Timer(new System.Threading.TimerCallback(ScheduleWebRequest), null, 1000, 4000);
                 Stop_Program_Reading = true;
                 if (NoTry < 4)

@@ -174,7 +174,7 @@ namespace ValroDor
             }
             catch (WebException)
             {
-                TTimer.Change(-1, -1);
+                TTimer.Dispose();
                 TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000); // 4 seconds
 
                 Stop_Program_Reading = true;
@@ -348,7 +348,7 @@ namespace ValroDor
             }
             catch (WebException)
             {
-                TTimer.Change(-1, -1);
+                TTimer.Dispose();
                 TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000); // 4 seconds
 
                 Stop_Program_Reading = true;
@@ -481,7 +481,7 @@ namespace ValroDor
             }
             catch (WebException)
             {
-                TTimer.Change(-1, -1);
+                TTimer.Dispose();
                 TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000); // 4 seconds
 
                 Stop_Program_Reading = true;

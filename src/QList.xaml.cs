@@ -130,6 +130,7 @@ namespace ValroDor
                     await InputBox_Online(Navigation, En_Ar);
 
                     Stop_Program_Reading = false;
+                    TTimer.Dispose();
                     TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                 })
             });
@@ -448,6 +449,7 @@ namespace ValroDor
                                     await Navigation.PopPopupAsync(true);
 
                                     Stop_Program_Reading = false;
+                                    TTimer.Dispose();
                                     TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                                 });
                                 return false;
@@ -458,6 +460,7 @@ namespace ValroDor
                             await Navigation.PopPopupAsync(true);
 
                             Stop_Program_Reading = false;
+                            TTimer.Dispose();
                             TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                         }
                     };
@@ -677,6 +680,7 @@ namespace ValroDor
                         await Navigation.PopPopupAsync(true);
 
                         Stop_Program_Reading = false;
+                        TTimer.Dispose();
                         TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
                     };
                     var Buttons_Stack = new StackLayout
