@@ -25,7 +25,8 @@ namespace ValroDor.Tests
         [Fact]
         public void Admin_sees_four_more_labels_and_Online_Users_lists_who_was_seen_in_25_s()
         {
-            Table("Online_Users", "Ali Hassan\t" + User + "\t" + DateTime.Now.AddMinutes(-5).ToString("dd/MM/yyyy 'at' HH:mm:ss") + "\t2/1.0\t");
+            string fiveMinutesAgo = DateTime.Now.AddMinutes(-5).ToString("dd/MM/yyyy 'at' HH:mm:ss");
+            Table("Online_Users", "Ali Hassan\t" + User + "\t" + fiveMinutesAgo + "\t2/1.0\t", "Omar Ali\t503333333\t" + fiveMinutesAgo + "\t/1.0\t");
             var page = OpenAsAdmin();
             Assert.Equal(new[] { "Online Users", "Broadcast Notification", "App Users", "Watch Robots" },
                 Query(() => new[] { "Online_Label", "Broad_Label", "All_Users_Label", "Camera_Label" }.Select(n => Get<Label>(page, n)).Where(l => l.IsVisible).Select(l => l.Text).ToArray()));
@@ -34,19 +35,29 @@ namespace ValroDor.Tests
             var modal = Query(() => page.Navigation.ModalStack.Single());
             var stack = (StackLayout)((ContentPage)modal).Content;
             var totals = (Label)Frame(stack.Children[2]);
-            WaitFor(() => totals.Text == "Online Users = (1), Total App Users = (2), Daily Users = (2), Total Accesses =(3)");
+            WaitFor(() => totals.Text == "Online Users = (1), Total App Users = (3), Daily Users = (3), Total Accesses =(3)");
             var grid = (Grid)Query(() => ((ScrollView)stack.Children[3]).Content);
             Assert.Equal(new[] { "Name", "Mobile", "Status", "Info", "Sara Ahmed", Admin, "Online" }, Cells(grid).Take(7));
 
+            Edit("Online_Users", DateTime.Now.ToString("dd/MM/yyyy"), DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy"));
+            WaitFor(() => totals.Text.StartsWith("Online Users = (0)"), what: "Sara gone offline");
+            Assert.Equal(new[] { "Name", "Mobile", "Status", "Info" }, Cells(grid));
+
             int reads = Requests.Split("ReadData.php").Length;
-            Click(In<Button>(stack.Children[4], 0));
+            var exit = In<Button>(stack.Children[4], 0);
+            Click(exit);
+            Click(exit);
             Assert.Empty(page.Navigation.ModalStack);
             WaitFor(() => Requests.Split("ReadData.php").Length > reads + 1, what: "reading after Exit");
+            int polls = Requests.Split("parking-host.example /carpark/Online_Users.php").Length;
+            Thread.Sleep(4500);
+            Assert.Equal(polls, Requests.Split("parking-host.example /carpark/Online_Users.php").Length);
         }
 
         [Fact]
         public void A_user_sees_no_admin_labels()
         {
+            Table("Administrators", "Sara Ahmed\t" + Admin + "\tadmin", "Omar Ali\t" + User + "8\tadmin");
             var page = OpenQList();
             Assert.All(new[] { "Online_Label", "Broad_Label", "All_Users_Label", "Camera_Label" }, n => Assert.False(Query(() => Get<Label>(page, n).IsVisible)));
         }
@@ -99,6 +110,10 @@ namespace ValroDor.Tests
             OnMain(() => form.Sms.IsChecked = true);
             Assert.False(Query(() => form.Android.IsEnabled));
             Assert.Equal("New App is available for RenraRix Tower: Car Park! on App Store and Play Store.", Query(() => form.Message.Text));
+            CarPark.Serve(false);
+            Click(form.Send);
+            WaitFor(() => form.Result.Text == "Faild sending...Please try again.", what: "the failed broadcast");
+            CarPark.Serve(true);
             Click(form.Send);
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0);
             Assert.Contains("SMS to " + User + ": New App is available", Outbox);
@@ -170,6 +185,7 @@ namespace ValroDor.Tests
             Assert.Contains("CONTROLLER 127.0.0.1:2081 /1\nCONTROLLER 127.0.0.1:2081 /2\nCONTROLLER 127.0.0.1:2082 /4", Requests.Replace("\r", ""));
 
             Click(cams.Exit);
+            Click(cams.Exit);
             Assert.Empty(page.Navigation.ModalStack);
             Assert.False(Query(() => cams.Feed1.MediaPlayer.IsPlaying || cams.Feed2.MediaPlayer.IsPlaying));
         }
@@ -191,6 +207,7 @@ namespace ValroDor.Tests
             Thread.Sleep(2500);
 
             OnMain(() => Gesture.GetTapCommand(cams.Feed2).Execute(null));
+            OnMain(() => Gesture.GetTapCommand(cams.Feed1).Execute(null));
             Assert.Equal("Start_QR_4", task.Result);
             Assert.Equal(2, Get<int>(page, "server_number"));
             WaitFor(() => page.Navigation.ModalStack.Count == 0);

@@ -30,13 +30,21 @@ namespace ValroDor.Tests
             WaitFor(() => Rows("Users_History").Contains("Park_P1 at " + DateTime.Now.ToString("dd/MM/yyyy")));
             Assert.DoesNotContain(User, Rows("Park_Exit_Order"));
             Assert.True(Query(() => Get<Button>(page, "P_C").IsEnabled));
+
+            CarPark.Serve(false);
+            Platform.Queue("Park in Parking 1");
+            Click(Get<Button>(page, "P_C"));
+            WaitFor(() => Get<Button>(page, "P_C").Text == "Please Wait..", what: "the order with no service");
+            CarPark.Serve(true);
+            WaitFor(() => Get<Button>(page, "P_C").Text == "Park / Exit Order", what: "reading again");
         }
 
         [Fact]
         public void Exit_order_is_confirmed_by_Exi_Ok()
         {
-            var page = OpenQList();
+            var page = OpenQList(User, "Ali & حسن");
             Order(page, "Exit My Car");
+            Assert.Contains("&Name=Ali & حسن", Requests);
             Edit("Park_Exit_Order", "pending", "Exi_Ok");
             WaitFor(() => Alerted("Your Exit Order has been submitted successfully."));
             Assert.True(Played("ValroDor.OrderExit.mp3"));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Plugin.FirebasePushNotification;
 using Plugin.LocalNotifications;
 using Plugin.Vibrate;
@@ -46,6 +47,12 @@ namespace ValroDor.Tests
             Assert.Equal(new[] { "Lang.:En", "الموقف(1) ", "الموقف(2) ", "ركن/استعادة سيارتك", "من نحن", "المزيد", "شارك رأيك" }, Texts(page));
             Tap(lang);
             Assert.Equal(new[] { "لغة:عربي", "Parking 1 Q", "Parking 2 Q", "Park / Exit Order", "About", "Info", "feedback" }, Texts(page));
+
+            Table("Parking1Q", "503333333\tOmar Ali\tA 1\t10:15:00\tR\t1\tSt_R 10:16\t0", User + "\tAli Hassan\tB 2\t10:20:00\tR\t0\tWt 10:20\t0");
+            Table("Read_Finish_1", "1\t1");
+            var order = Get<Button>(page, "P_C");
+            WaitFor(() => order.Text == "Cancel Order", what: "the Cancel Order button");
+            Assert.Equal("إلغاء الطلب", Query(() => { ((TapGestureRecognizer)lang.GestureRecognizers.Last()).SendTapped(lang); return order.Text; }));
         }
 
         static string[] Texts(QList page) => Query(() => new[]
@@ -92,6 +99,13 @@ namespace ValroDor.Tests
             Assert.Contains("subject=RenraRix Tower App User Feedback: " + User, Outbox);
             Assert.Contains("The lift was slow today", Outbox);
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0);
+
+            CarPark.Serve(false);
+            (editor, send, _) = Feedback(page);
+            OnMain(() => editor.Text = "The lift was slow again");
+            Click(send);
+            var stack = (StackLayout)Query(() => PopupNavigation.Instance.PopupStack.Single()).Content;
+            Assert.Equal("Your feedback could not be sent, please try again.", Query(() => ((Label)((StackLayout)stack.Children[5]).Children[0]).Text));
         }
 
         [Fact]
@@ -119,11 +133,28 @@ namespace ValroDor.Tests
         }
 
         [Fact]
+        public void Daily_count_is_tried_again_when_the_service_is_back()
+        {
+            SaveUser(User, UserName);
+            Platform.Queue("Try Again");
+            StartApp();
+            WaitFor(() => Platform.App.MainPage is QList, what: "QList");
+            CarPark.Serve(false);
+            WaitFor(() => Alerted("Please Check Your Internet Connection."));
+            CarPark.Serve(true);
+            WaitFor(() => Requests.Contains("App_Users_Co=App_Users_Co&Name=Ali Hassan&Mobile_No=" + User), what: "the daily count");
+        }
+
+        [Fact]
         public void Push_token_is_stored_and_an_update_notification_opens_the_store()
         {
-            OpenQList();
+            var page = OpenQList();
             string token = CrossFirebasePushNotification.Current.Token;
             WaitFor(() => Rows("Users_Tokens").Contains("Android\t" + User + "\t" + token));
+            OnMain(() => { page.SendDisappearing(); page.SendAppearing(); });
+            Thread.Sleep(1500);
+            var refresh = Get<Delegate>(CrossFirebasePushNotification.Current, "OnTokenRefresh");
+            Assert.Single(refresh.GetInvocationList(), d => d.Target == page);
             OnMain(() => CrossFirebasePushNotification.Current.Receive(new Dictionary<string, object> { ["title"] = "RenraRix Tower: Car Park (Update)" }));
             Assert.Contains(new Uri("https://play.google.com/store/apps/details?id=APP_PACKAGE_ID"), Launcher.Opened);
         }

@@ -41,7 +41,12 @@ namespace ValroDor.Tests
             Click(Control<Button>("V_SU"));
             WaitFor(() => Control<Label>("Status_Label").Text == "The PIN is Incorrect or Expired !, Please try again...");
 
-            OnMain(() => Control<Entry>("Entry_PIN").Text = LastPin());
+            OnMain(() => { Control<Entry>("Entry_Value").Text = "0" + Admin; Control<Entry>("Entry_PIN").Text = LastPin(); });
+            Click(Control<Button>("V_SU"));
+            WaitFor(() => Control<Button>("V_SU").IsEnabled, what: "the PIN refused for another number");
+            Assert.DoesNotContain("MobileNo_R=" + Admin, Requests);
+
+            OnMain(() => { Control<Entry>("Entry_Value").Text = "0" + User; Control<Entry>("Entry_PIN").Text = LastPin(); });
             Click(Control<Button>("V_SU"));
             WaitFor(() => Platform.App.MainPage is QList, 30);
 
@@ -64,6 +69,20 @@ namespace ValroDor.Tests
             WaitFor(() => Alerted("Sorry!, You are not registered user!"));
             WaitFor(() => Control<Entry>("Entry_Value").Text == "");
             Assert.IsType<EnterUserMoNo>(Platform.App.MainPage);
+        }
+
+        [Fact]
+        public void Service_lost_while_verifying_offers_Sign_Up_again()
+        {
+            OpenSignUp();
+            SignUp("0" + User);
+            WaitFor(() => Control<Entry>("Entry_PIN").IsVisible && Outbox.Contains("SMS to 971" + User));
+            OnMain(() => Control<Entry>("Entry_PIN").Text = LastPin());
+            Click(Control<Button>("V_SU"));
+            WaitFor(() => Requests.Contains("Check_Registered=Check_Registered&MobileNo_R=" + User), what: "the registration check");
+            CarPark.Serve(false);
+            WaitFor(() => Alerted("Please Check You Internet Connection."));
+            Assert.True(Query(() => Control<Button>("P_SU").IsVisible && Control<Button>("P_SU").IsEnabled));
         }
 
         [Fact]
@@ -90,7 +109,7 @@ namespace ValroDor.Tests
             SignUp("0" + User);
             WaitFor(() => Outbox.Contains("SMS to 971" + User));
             string first = LastPin();
-            WaitFor(() => Control<Button>("Re_V").IsEnabled && Control<Button>("Re_V").Text == "Resend PIN Code", 70);
+            WaitFor(() => Control<Button>("Re_V").IsEnabled && Control<Button>("Re_V").Text == "Resend PIN Code", 40);
             Click(Control<Button>("Re_V"));
             WaitFor(() => Regex.Matches(Outbox, "SMS to 971" + User).Count == 2);
             Assert.NotEqual(first, LastPin());

@@ -47,6 +47,7 @@ namespace ValroDor.Tests
             WaitFor(() => Alerted("Please Check Your Internet Connection."));
             CarPark.Serve(true);
             WaitFor(() => Platform.App.MainPage is QList);
+            lock (Platform.Alerts) Assert.Single(Platform.Alerts, a => a.Contains("Please Check Your Internet Connection."));
         }
     }
 }
