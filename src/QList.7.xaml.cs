@@ -100,7 +100,6 @@ namespace ValroDor
             int num_access = 0;
 
             
-            bool Online_Users_Found= false;
 
             // Fires every 2 seconds until the page is closed.
             Device.StartTimer(new TimeSpan(0, 0, 2), () =>
@@ -187,7 +186,6 @@ namespace ValroDor
                         }
 
 
-                        Online_Users_Found = false;
                         Num_Online_Users = 0;
                         foreach (string result_row in All_Users)
                         {
@@ -266,7 +264,6 @@ namespace ValroDor
                                         // row, so reusing element1 for the next record leaves this
                                         // row unchanged.
                                         element1[2] = "Online";
-                                        Online_Users_Found = true;
                                         Num_Online_Users = Num_Online_Users + 1;
                                         Table_Results.Rows.Add(element1);
                                     }
@@ -302,91 +299,88 @@ namespace ValroDor
                         }
                         // The grid is rebuilt on every parsed response, so a user who went
                         // offline leaves it; with no one online it holds the header alone.
-                        if (total_row > 0)
+                        // Rows and children are cleared so that each tick rebuilds the grid
+                        // from scratch instead of stacking onto the last one.
+                        myGrid_3.RowDefinitions.Clear();
+                        foreach (var item in myGrid_3.RowDefinitions)
                         {
-                            // Rows and children are cleared so that each tick rebuilds the grid
-                            // from scratch instead of stacking onto the last one.
-                            myGrid_3.RowDefinitions.Clear();
-                            foreach (var item in myGrid_3.RowDefinitions)
-                            {
-                                myGrid_3.RowDefinitions.Remove(item);
-                            }
+                            myGrid_3.RowDefinitions.Remove(item);
+                        }
 
-                            myGrid_3.Children.Clear();
-                            // The header row has a fixed height of 25. Data rows share the
-                            // remaining height equally.
-                            myGrid_3.RowDefinitions.Add(new RowDefinition() { Height = 25 });
+                        myGrid_3.Children.Clear();
+                        // The header row has a fixed height of 25. Data rows share the
+                        // remaining height equally.
+                        myGrid_3.RowDefinitions.Add(new RowDefinition() { Height = 25 });
+                        for (int j = 0; j < total_col; j++)
+                        {
+                            Label lbl_t = new Label()
+                            {
+                                BackgroundColor = Color.Khaki,
+                                TextColor = Color.Black,
+                                HorizontalOptions = LayoutOptions.FillAndExpand,
+                                VerticalOptions = LayoutOptions.FillAndExpand,
+                                VerticalTextAlignment = TextAlignment.Center,
+                                HorizontalTextAlignment = TextAlignment.Center,
+                                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label))
+                            };
+                            lbl_t.Text = myStringArray [0, j];
+
+
+
+                            myGrid_3.Children.Add(lbl_t, j, 0);
+
+
+                        }
+
+                        // Starts at 1 to skip the header row. Even rows are light gray and odd
+                        // rows light blue, so the stripes alternate.
+                        for (int i = 1; i < total_row; i++)
+                        {
+                            myGrid_3.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
+
                             for (int j = 0; j < total_col; j++)
                             {
-                                Label lbl_t = new Label()
+                                if (i % 2 == 0)
                                 {
-                                    BackgroundColor = Color.Khaki,
-                                    TextColor = Color.Black,
-                                    HorizontalOptions = LayoutOptions.FillAndExpand,
-                                    VerticalOptions = LayoutOptions.FillAndExpand,
-                                    VerticalTextAlignment = TextAlignment.Center,
-                                    HorizontalTextAlignment = TextAlignment.Center,
-                                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label))
-                                };
-                                lbl_t.Text = myStringArray [0, j];
+                                    Label lbl_t = new Label()
+                                    {
+                                        BackgroundColor = Color.LightGray,
+                                        HorizontalOptions = LayoutOptions.FillAndExpand,
+                                        VerticalOptions = LayoutOptions.FillAndExpand,
+                                        VerticalTextAlignment = TextAlignment.Center,
+                                        HorizontalTextAlignment = TextAlignment.Center,
+                                        FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
+                                    };
 
-
-
-                                myGrid_3.Children.Add(lbl_t, j, 0);
-
-
-                            }
-
-                            // Starts at 1 to skip the header row. Even rows are light gray and odd
-                            // rows light blue, so the stripes alternate.
-                            for (int i = 1; i < total_row; i++)
-                            {
-                                myGrid_3.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
-
-                                for (int j = 0; j < total_col; j++)
+                                    lbl_t.Text = myStringArray[i, j];
+                                    myGrid_3.Children.Add(lbl_t, j, i);
+                                }
+                                else
                                 {
-                                    if (i % 2 == 0)
+                                    Label lbl_t = new Label()
                                     {
-                                        Label lbl_t = new Label()
-                                        {
-                                            BackgroundColor = Color.LightGray,
-                                            HorizontalOptions = LayoutOptions.FillAndExpand,
-                                            VerticalOptions = LayoutOptions.FillAndExpand,
-                                            VerticalTextAlignment = TextAlignment.Center,
-                                            HorizontalTextAlignment = TextAlignment.Center,
-                                            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
-                                        };
+                                        BackgroundColor = Color.LightBlue,
+                                        HorizontalOptions = LayoutOptions.FillAndExpand,
+                                        VerticalOptions = LayoutOptions.FillAndExpand,
+                                        VerticalTextAlignment = TextAlignment.Center,
+                                        HorizontalTextAlignment = TextAlignment.Center,
+                                        FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
+                                    };
 
-                                        lbl_t.Text = myStringArray[i, j];
-                                        myGrid_3.Children.Add(lbl_t, j, i);
-                                    }
-                                    else
-                                    {
-                                        Label lbl_t = new Label()
-                                        {
-                                            BackgroundColor = Color.LightBlue,
-                                            HorizontalOptions = LayoutOptions.FillAndExpand,
-                                            VerticalOptions = LayoutOptions.FillAndExpand,
-                                            VerticalTextAlignment = TextAlignment.Center,
-                                            HorizontalTextAlignment = TextAlignment.Center,
-                                            FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
-                                        };
-
-                                        lbl_t.Text = myStringArray[i, j];
-                                        myGrid_3.Children.Add(lbl_t, j, i);
-                                    }
-
+                                    lbl_t.Text = myStringArray[i, j];
+                                    myGrid_3.Children.Add(lbl_t, j, i);
                                 }
 
                             }
 
-
-
-                            myGrid_3.RowSpacing = 2;
-                            myGrid_3.ColumnSpacing = 2;
-                            myGrid_3.IsVisible = true;
-                            Online_Users.Content = myGrid_3;
                         }
+
+
+
+                        myGrid_3.RowSpacing = 2;
+                        myGrid_3.ColumnSpacing = 2;
+                        myGrid_3.IsVisible = true;
+                        Online_Users.Content = myGrid_3;
                     }
                 }
                 catch (System.Net.WebException ex)

@@ -1078,7 +1078,6 @@ namespace ValroDor
                 catch (WebException e)
                 {
                     {
-                        bool Continue = false;
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             if (En_Ar == true)
@@ -1087,7 +1086,6 @@ namespace ValroDor
                                 if (answer)
                                 {
                                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                                    Continue = false;
                                 }
                                 else { Device.StartTimer(new TimeSpan(0, 0, 1), Daily_Check); }
                             }
@@ -1097,16 +1095,10 @@ namespace ValroDor
                                 if (answer)
                                 {
                                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                                    Continue = false;
                                 }
                                 else { Device.StartTimer(new TimeSpan(0, 0, 1), Daily_Check); }
                             }
                         });
-
-                        if (Continue == true)
-                        {
-                            return true;
-                        }
                     }
 
                     return false;

@@ -1,7 +1,6 @@
 // Stand-in for the car park's web service (PHP pages), mail server and bay controllers, which cannot be had here.
 // The /carpark/ pages: each answer is written in exactly the marker form the app's parsers cut.
 using System.Globalization;
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Http;
