@@ -14,7 +14,6 @@ namespace ValroDor
     public partial class Parkingcamera : ContentPage
     {
 
-                                                            // #rgn 000
         public Parkingcamera()
         {
             try
@@ -70,7 +69,6 @@ namespace ValroDor
 
 
         }
-                                                            // #rgn 005
         void InitializeVLC()
         {
             try
@@ -110,7 +108,6 @@ namespace ValroDor
 
 
         }
-                                                            // #rgn 010 StartPlayingClipAsync
         void StartPlayingClipAsync(String clip)
         {
             try
@@ -140,7 +137,6 @@ namespace ValroDor
 
             }
         }
-                                                            // #rgn 015
         protected override void OnAppearing()
         {
             try
@@ -168,7 +164,6 @@ namespace ValroDor
 
             }
         }
-                                                            // #rgn 025
         protected override void OnDisappearing()
         {
             try
@@ -194,7 +189,6 @@ namespace ValroDor
             }
 
         }
-                                                            // #rgn 020
         protected override bool OnBackButtonPressed()
         {
             try
@@ -225,7 +219,6 @@ namespace ValroDor
 
 
         }
-                                                            // #rgn 027 P_B1_Clicked
         private void P_B1_Clicked(object sender, EventArgs e)
         {
             try
@@ -250,7 +243,6 @@ namespace ValroDor
                 });
             }
         }
-                                                            // #rgn 030 P_B2_Clicked
         private void P_B2_Clicked(object sender, EventArgs e)
         {
             try
@@ -275,7 +267,6 @@ namespace ValroDor
                 });
             }
         }
-                                                            // #rgn 035 P_C_Clicked
         private void P_C_Clicked(object sender, EventArgs e)
         {
             try

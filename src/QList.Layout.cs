@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ValroDor
 {
-                                                        // #rgn 000  Variables, XAML Part  ----------------------------------------------------------------------------------
     public partial class QList : ContentPage
     {
         /// <summary>
@@ -67,7 +66,6 @@ namespace ValroDor
         static MediaSettings settings_0;
         static MediaSettings settings_1;
 
-                                                        // #rgn 005  Page layout
         private void InitializeComponent()
         {
             Style labelStyle = new Style(typeof(Label));
@@ -304,7 +302,6 @@ namespace ValroDor
             Content = Main_Stack;
         }
 
-                                                        // #rgn 010  Footer label
         private Label CreateFooterLabel(int column, string text, Color textColor, LayoutOptions horizontalOptions)
         {
             // Every footer label uses the medium font, bold, with a 2-unit margin. Only the text,
