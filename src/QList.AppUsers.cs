@@ -188,13 +188,13 @@ namespace ValroDor
                                 {
                                     if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
                                     {
-                                        lines[0] = ustring(allLines__x_m, "Sn=", "- Name=");
+                                        lines[0] = midReturn(allLines__x_m, "Sn=", "- Name=");
                                         lines[0] = lines[0].Replace("=","");
-                                        lines[1] = ustring(allLines__x_m, "Name=", "- MobileNo=");
+                                        lines[1] = midReturn(allLines__x_m, "Name=", "- MobileNo=");
                                         lines[1] = lines[1].Replace("=", "");
-                                        lines[2] = ustring(allLines__x_m, "- MobileNo=", "- Order_Type=");
+                                        lines[2] = midReturn(allLines__x_m, "- MobileNo=", "- Order_Type=");
                                         lines[2] = lines[2].Replace("=", "");
-                                        lines[3] = ustring(allLines__x_m, " - Order_Type", "-&");
+                                        lines[3] = midReturn(allLines__x_m, " - Order_Type", "-&");
                                         lines[3] = lines[3].Replace("-", "");
                                         lines[3] = lines[3].Replace("=", "");
                                         dt_1.Rows.Add(lines);
@@ -393,13 +393,13 @@ namespace ValroDor
                                     {
                                         if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
                                         {
-                                            lines[0] = ustring(allLines__x_m, "Sn=", "- Name=");
+                                            lines[0] = midReturn(allLines__x_m, "Sn=", "- Name=");
                                             lines[0] = lines[0].Replace("=", "");
-                                            lines[1] = ustring(allLines__x_m, "Name=", "- MobileNo=");
+                                            lines[1] = midReturn(allLines__x_m, "Name=", "- MobileNo=");
                                             lines[1] = lines[1].Replace("=", "");
-                                            lines[2] = ustring(allLines__x_m, "- MobileNo=", "- Order_Type=");
+                                            lines[2] = midReturn(allLines__x_m, "- MobileNo=", "- Order_Type=");
                                             lines[2] = lines[2].Replace("=", "");
-                                            lines[3] = ustring(allLines__x_m, " - Order_Type", "-&");
+                                            lines[3] = midReturn(allLines__x_m, " - Order_Type", "-&");
                                             lines[3] = lines[3].Replace("-", "");
                                             lines[3] = lines[3].Replace("=", "");
 
@@ -531,30 +531,6 @@ namespace ValroDor
             Stop_Program_Reading = false;
             TTimer = new System.Threading.Timer(new TimerCallback(ScheduleWebRequest), null, 100, 4000);
             await Navigation.PopPopupAsync();
-        }
-
-        internal static string ustring(string st, string startText, string endStr)
-        {
-            int start = st.LastIndexOf(startText) + startText.Length;
-            int length = st.IndexOf(endStr) - start;
-            st = st.Substring(start, length);
-            return st;
-        }
-
-        internal static string ustring_2(string st, string startText, string endStr)
-        {
-            int start = st.LastIndexOf(startText) + startText.Length;
-            int length = st.IndexOf(endStr) - start;
-            st = st.Substring(start, length);
-            return st;
-        }
-
-        internal static string ustring_3(string st, string startText, string endStr)
-        {
-            int start = st.LastIndexOf(startText) + startText.Length;
-            int length = st.IndexOf(endStr) - start;
-            st = st.Substring(start, length);
-            return st;
         }
 
     }

@@ -165,8 +165,8 @@ namespace ValroDor
                         {
                             if ((configRow.Contains("Sr")) || (configRow.Contains("IP_Address")))
                             {
-                                CONFIG[0] = ustring(configRow, "Sr=", "- IP_Address="); CONFIG[0] = CONFIG[0].Replace("=", "");
-                                CONFIG[1] = ustring(configRow, "- IP_Address=", "-&"); CONFIG[1] = CONFIG[1].Replace("=", ""); CONFIG[1] = CONFIG[1].Replace("-", "");
+                                CONFIG[0] = midReturn(configRow, "Sr=", "- IP_Address="); CONFIG[0] = CONFIG[0].Replace("=", "");
+                                CONFIG[1] = midReturn(configRow, "- IP_Address=", "-&"); CONFIG[1] = CONFIG[1].Replace("=", ""); CONFIG[1] = CONFIG[1].Replace("-", "");
                                 if (CONFIG[0].Trim() == "1")
                                 {
                                     Updated_IP = CONFIG[1].Trim();

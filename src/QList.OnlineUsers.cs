@@ -194,11 +194,11 @@ namespace ValroDor
                             if (result_row.Contains("Name") && result_row.Contains("Mobile_No") && result_row.Contains("Last_Seen") && result_row.Contains("count_uses_daily"))
                             {
 
-                                element1[0] = ustring(result_row, "Name=", "- Mobile_No=");
+                                element1[0] = midReturn(result_row, "Name=", "- Mobile_No=");
                                 element1[0]= element1[0].Replace("=", "");
-                                element1[1] = ustring(result_row, "- Mobile_No=", "- Last_Seen=");
+                                element1[1] = midReturn(result_row, "- Mobile_No=", "- Last_Seen=");
                                 element1[1] = element1[1].Replace("=", "");
-                                element1[2] = ustring(result_row, "- Last_Seen=", " - count_uses_daily=");
+                                element1[2] = midReturn(result_row, "- Last_Seen=", " - count_uses_daily=");
                                 element1[2] = element1[2].Replace("=", "");
 
                                 // These replacements turn "dd-MM-yyyy at HH:mm:ss" into
@@ -210,7 +210,7 @@ namespace ValroDor
                                 element1[2] = element1[2].Replace("-", "/");
 
 
-                                element1[3] = ustring(result_row, " - count_uses_daily", " - P_E=");
+                                element1[3] = midReturn(result_row, " - count_uses_daily", " - P_E=");
                                 // Hyphens and '=' are stripped so that Info holds a value such as
                                 // "3/10".
                                 element1[3] = element1[3].Replace("-", "");

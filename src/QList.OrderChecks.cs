@@ -25,7 +25,7 @@ namespace ValroDor
     public partial class QList : ContentPage
 
     {
-        string midReturn(string str, string startText, string endStr)
+        static string midReturn(string str, string startText, string endStr)
         {
             int start = str.LastIndexOf(startText) + startText.Length;
             int end = str.IndexOf(endStr) - start;
