@@ -108,7 +108,7 @@ namespace ValroDor
 
 
         }
-        void StartPlayingClipAsync(String clip)
+        void StartPlayingClip(String clip)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace ValroDor
                 base.OnAppearing();
                 // Every time the page appears, playback restarts from the lobby clip, whatever
                 // clip was last chosen.
-                StartPlayingClipAsync("Lobby1");
+                StartPlayingClip("Lobby1");
                 RarkTower.tripAutoCloseCamera = 0;
                 Result_Title.Text = "Info";
                 Result_Label.Text = "Click on player for tour";
@@ -228,7 +228,7 @@ namespace ValroDor
                 // The Arabic text is shown as written. Title, text, image and clip are changed
                 // together so the panel matches the video being played.
                 Result_Label.Text = "يمكن للموظفين دخول المصعد1 فقط";//Staff only enter Lift-1
-                StartPlayingClipAsync("lift1");
+                StartPlayingClip("lift1");
             }
             catch (Exception ex)
             {
@@ -251,7 +251,7 @@ namespace ValroDor
                 Result_Title.Text = "Lobby - Lift 2";
                 Result_Label.Text = "يمكن للموظفين دخول المصعد2";//Staff only enter Lift-2
                 Result_Img.Source = "PTCl2.jpg";
-                StartPlayingClipAsync("lift2");
+                StartPlayingClip("lift2");
                
             }
             catch (Exception ex)
@@ -277,7 +277,7 @@ namespace ValroDor
                 Result_Img.Source = "PTCentr.jpg";
                 // The clip name must match the video file name exactly, because it goes straight
                 // into the path.
-                StartPlayingClipAsync("DoorEnter");
+                StartPlayingClip("DoorEnter");
             }
             catch (Exception ex)
             {

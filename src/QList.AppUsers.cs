@@ -16,7 +16,7 @@ namespace ValroDor
 {
     public partial class QList : ContentPage
     {
-        async void Show_File_list()
+        async void Open_All_Users_Win()
         {
             Stop_Program_Reading = true;
             TTimer.Change(Timeout.Infinite, Timeout.Infinite);
@@ -68,7 +68,7 @@ namespace ValroDor
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.Crimson
             };
-            Exit_Btn.Clicked += dj;
+            Exit_Btn.Clicked += Exit_Btn_Clicked;
 
             var chk_Frame = new Frame { Content = new StackLayout { 
                 Orientation = StackOrientation.Horizontal,
@@ -147,7 +147,7 @@ namespace ValroDor
                             Uri uri_2 = new Uri("http://carpark-server.example/carpark/Daily_Users_History.php");
                             byte[] myDataBuffer = client_1.DownloadData(uri_2);
                             UTF8Encoding enc = new UTF8Encoding();
-                            string[] Data_Prise_Robot = client_1.DownloadString(uri_2).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] history_parts = client_1.DownloadString(uri_2).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                             string msg = enc.GetString(myDataBuffer);
 
                             DataTable dt_1 = new DataTable();
@@ -176,25 +176,25 @@ namespace ValroDor
 
                             if (msg.IndexOf(" ** ") > -1)
                             {
-                                string card_data__text = msg.Substring(msg.IndexOf(" ** "));
-                                card_data__text = card_data__text.Replace("[Users_History] -", "");
-                                string[] allLines__1 = card_data__text.Split(new string[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries);
+                                string history_text = msg.Substring(msg.IndexOf(" ** "));
+                                history_text = history_text.Replace("[Users_History] -", "");
+                                string[] history_rows = history_text.Split(new string[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries);
                                 for (int j = 0; j < lines.Length; j++)
                                 {
                                     lines[j] = "*";
                                 }
 
-                                foreach (var allLines__x_m in allLines__1)
+                                foreach (var history_row in history_rows)
                                 {
-                                    if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
+                                    if (history_row.Contains("Sn") && history_row.Contains("Name") && history_row.Contains("MobileNo") && history_row.Contains("Order_Type"))
                                     {
-                                        lines[0] = midReturn(allLines__x_m, "Sn=", "- Name=");
+                                        lines[0] = midReturn(history_row, "Sn=", "- Name=");
                                         lines[0] = lines[0].Replace("=","");
-                                        lines[1] = midReturn(allLines__x_m, "Name=", "- MobileNo=");
+                                        lines[1] = midReturn(history_row, "Name=", "- MobileNo=");
                                         lines[1] = lines[1].Replace("=", "");
-                                        lines[2] = midReturn(allLines__x_m, "- MobileNo=", "- Order_Type=");
+                                        lines[2] = midReturn(history_row, "- MobileNo=", "- Order_Type=");
                                         lines[2] = lines[2].Replace("=", "");
-                                        lines[3] = midReturn(allLines__x_m, " - Order_Type", "-&");
+                                        lines[3] = midReturn(history_row, " - Order_Type", "-&");
                                         lines[3] = lines[3].Replace("-", "");
                                         lines[3] = lines[3].Replace("=", "");
                                         dt_1.Rows.Add(lines);
@@ -351,7 +351,7 @@ namespace ValroDor
                                 Uri uri_2 = new Uri("http://carpark-server.example/carpark/Users_History.php");
                                 byte[] myDataBuffer = client_1.DownloadData(uri_2);
                                 UTF8Encoding enc = new UTF8Encoding();
-                                string[] Data_Prise_Robot = client_1.DownloadString(uri_2).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                                string[] history_parts = client_1.DownloadString(uri_2).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                                 string msg = enc.GetString(myDataBuffer);
 
 
@@ -381,25 +381,25 @@ namespace ValroDor
 
                                 if (msg.IndexOf(" ** ") > -1)
                                 {
-                                    string card_data__text = msg.Substring(msg.IndexOf(" ** "));
-                                    card_data__text = card_data__text.Replace("[Users_History] -", "");
-                                    string[] allLines__1 = card_data__text.Split(new string[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries);
+                                    string history_text = msg.Substring(msg.IndexOf(" ** "));
+                                    history_text = history_text.Replace("[Users_History] -", "");
+                                    string[] history_rows = history_text.Split(new string[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries);
                                     for (int j = 0; j < lines.Length; j++)
                                     {
                                         lines[j] = "*";
                                     }
 
-                                    foreach (var allLines__x_m in allLines__1)
+                                    foreach (var history_row in history_rows)
                                     {
-                                        if (allLines__x_m.Contains("Sn") && allLines__x_m.Contains("Name") && allLines__x_m.Contains("MobileNo") && allLines__x_m.Contains("Order_Type"))
+                                        if (history_row.Contains("Sn") && history_row.Contains("Name") && history_row.Contains("MobileNo") && history_row.Contains("Order_Type"))
                                         {
-                                            lines[0] = midReturn(allLines__x_m, "Sn=", "- Name=");
+                                            lines[0] = midReturn(history_row, "Sn=", "- Name=");
                                             lines[0] = lines[0].Replace("=", "");
-                                            lines[1] = midReturn(allLines__x_m, "Name=", "- MobileNo=");
+                                            lines[1] = midReturn(history_row, "Name=", "- MobileNo=");
                                             lines[1] = lines[1].Replace("=", "");
-                                            lines[2] = midReturn(allLines__x_m, "- MobileNo=", "- Order_Type=");
+                                            lines[2] = midReturn(history_row, "- MobileNo=", "- Order_Type=");
                                             lines[2] = lines[2].Replace("=", "");
-                                            lines[3] = midReturn(allLines__x_m, " - Order_Type", "-&");
+                                            lines[3] = midReturn(history_row, " - Order_Type", "-&");
                                             lines[3] = lines[3].Replace("-", "");
                                             lines[3] = lines[3].Replace("=", "");
 
@@ -526,7 +526,7 @@ namespace ValroDor
             await Navigation.PushPopupAsync(popupPage);
         }
 
-        private async void dj(object s, EventArgs e)
+        private async void Exit_Btn_Clicked(object s, EventArgs e)
         {
             Stop_Program_Reading = false;
             TTimer = new System.Threading.Timer(new TimerCallback(ScheduleWebRequest), null, 100, 4000);

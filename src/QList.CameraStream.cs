@@ -23,13 +23,13 @@ namespace ValroDor
             bool Playing_1 = false, Playing_2 = false;
 
             ActivityIndicator activity = new ActivityIndicator();
-            double act_height = 0;
+            double Indicator_size = 0;
             // The indicator scale depends on the platform. On platforms other than iOS and Android
             // it stays 0.
-            if (Device.RuntimePlatform == Device.iOS) act_height = 2;
-            if (Device.RuntimePlatform == Device.Android) act_height = 0.6;
+            if (Device.RuntimePlatform == Device.iOS) Indicator_size = 2;
+            if (Device.RuntimePlatform == Device.Android) Indicator_size = 0.6;
 
-            activity = new ActivityIndicator { BackgroundColor = Color.Transparent, Color = Color.Green, Scale = act_height };
+            activity = new ActivityIndicator { BackgroundColor = Color.Transparent, Color = Color.Green, Scale = Indicator_size };
             activity.IsEnabled = false;
             activity.IsRunning = false;
             activity.IsVisible = false;

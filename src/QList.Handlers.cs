@@ -23,7 +23,7 @@ namespace ValroDor
 				this.P_B1.Text = "Please Wait..";
 				this.Main_Label.Text = "Loading P1 Q List...";
 				this.Main_Label.BackgroundColor = Color.RoyalBlue;
-				this.A = true;
+				this.Showing_P1 = true;
 				this.P_B1.IsEnabled = false;
 				myGrid_1.IsVisible = true;
 				myGrid_2.IsVisible = true;
@@ -39,7 +39,7 @@ namespace ValroDor
 				this.P_B2.Text = "Please Wait..";
 				this.Main_Label.Text = "Loading P2 Q List...";
 				this.Main_Label.BackgroundColor = Color.Crimson;
-				this.A = false;
+				this.Showing_P1 = false;
 				this.P_B2.IsEnabled = false;
 				myGrid_1.IsVisible = true;
 				myGrid_2.IsVisible = true;
@@ -103,7 +103,7 @@ namespace ValroDor
 									this.P_B1.Text = "Please Wait..";
 									this.Main_Label.Text = "Loading P1 Q List...";
 									this.Main_Label.BackgroundColor = Color.RoyalBlue;
-									this.A = true;
+									this.Showing_P1 = true;
 									this.Message_Label.Text = "Your Park Order Request has been Submitted!";
 									this.Park_Exit_Order_time_out = 0;
 									this.P_C.IsEnabled = false;
@@ -133,7 +133,7 @@ namespace ValroDor
 									this.P_B2.Text = "Please Wait..";
 									this.Main_Label.Text = "Loading P2 Q List...";
 									this.Main_Label.BackgroundColor = Color.Crimson;
-									this.A = false;
+									this.Showing_P1 = false;
 									this.Park_Exit_Order_time_out = 0;
 									this.P_C.IsEnabled = false;
 									Park_Exit_Order_Requested_P1 = false;
@@ -488,7 +488,7 @@ namespace ValroDor
 					}
 					Device.BeginInvokeOnMainThread(() =>
 					{
-						CreatGrid(A);
+						CreatGrid(Showing_P1);
 						this.Title_Label.BackgroundColor = Color.White;
 						TTimer = new Timer(ScheduleWebRequest, null, 3000, 4000);
 					});

@@ -19,7 +19,7 @@ namespace ValroDor
         /// Shows the online-users screen as a modal page and returns a task that completes with
         /// null only when Exit is tapped. Lang true selects English labels; false selects Arabic.
         /// </summary>
-        public static Task<string> InputBox_Online(INavigation navigation, Boolean Lang)
+        public static Task<string> Open_Online_Users_Win(INavigation navigation, Boolean Lang)
         {
 
             DateTime outdate;
@@ -44,20 +44,20 @@ namespace ValroDor
             lblData.FontAttributes = FontAttributes.Bold;
             Frame Fr1 = new Frame() { Content = Lbl_Header_List };
             Frame Fr2 = new Frame() { Content = lblData };
-            var btnShows = new Button { Text = "Exit / خروج", TextColor=Color.White   };
-            btnShows.HorizontalOptions = LayoutOptions.FillAndExpand;
-            btnShows.BackgroundColor = Color.Crimson;
+            var btnExit = new Button { Text = "Exit / خروج", TextColor=Color.White   };
+            btnExit.HorizontalOptions = LayoutOptions.FillAndExpand;
+            btnExit.BackgroundColor = Color.Crimson;
 
 
-            btnShows.Clicked += async (s, e) =>
+            btnExit.Clicked += async (s, e) =>
             {
                 // The modal is popped before the task completes, so anyone awaiting the result
                 // resumes after the page is gone. The button takes one tap.
-                btnShows.IsEnabled = false;
+                btnExit.IsEnabled = false;
                 await navigation.PopModalAsync();
                 tcs.SetResult(null); // cancelled
             };
-            StackLayout okCancelButtons = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { btnShows } };
+            StackLayout exitButtons = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { btnExit } };
 
             ActivityIndicator activity = new ActivityIndicator();
             // The scale stays 0 on platforms other than iOS and Android, which leaves the
@@ -404,7 +404,7 @@ namespace ValroDor
                                 ,Fr1
                                 ,Fr2
                                 ,Online_Users
-                                ,okCancelButtons
+                                ,exitButtons
                           }
 
             };

@@ -476,7 +476,7 @@ namespace ValroDor
                 Finish_rotate = false;
                 if (element == myScrollView)
                 {
-                    if (A)
+                    if (Showing_P1)
                     {
                         P_B1.BackgroundColor = Color.Green;
                     }
@@ -489,7 +489,7 @@ namespace ValroDor
                 await element.RotateTo(0, 0);// _reset the angle before looping
                 if (element == myScrollView)
                 {
-                    if (A)
+                    if (Showing_P1)
                     {
                         P_B1.BackgroundColor = Color.RoyalBlue;
                     }
@@ -502,13 +502,13 @@ namespace ValroDor
             }
         }
 
-        public void onTap()
+        public void onSwipe()
         {
             try
             {
-                if(A == true)
+                if(Showing_P1 == true)
                 {
-                    A = false;
+                    Showing_P1 = false;
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -537,7 +537,7 @@ namespace ValroDor
                 }
                 else
                 {
-                    A = true;
+                    Showing_P1 = true;
 
                     Device.BeginInvokeOnMainThread(() =>
                     {

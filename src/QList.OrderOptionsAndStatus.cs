@@ -43,8 +43,8 @@ namespace ValroDor
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
                                 // Convert the returned data to a string.
-                                string X = System.Text.Encoding.ASCII.GetString(response);
-                                if (X.Contains(this.ClienMobileNumber + "Submitted"))
+                                string reply = System.Text.Encoding.ASCII.GetString(response);
+                                if (reply.Contains(this.ClienMobileNumber + "Submitted"))
                                 {
                                     this.Message_Label.Text = "Your Cancel Request has been Submitted!";
                                     this.Cancel_Requested = true;
@@ -86,8 +86,8 @@ namespace ValroDor
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
                                 // Convert the returned data to a string.
    
-                                string X = System.Text.Encoding.ASCII.GetString(response);
-                                if (X.Contains(this.ClienMobileNumber + "Park_Order_P1_Submitted"))
+                                string reply = System.Text.Encoding.ASCII.GetString(response);
+                                if (reply.Contains(this.ClienMobileNumber + "Park_Order_P1_Submitted"))
                                 {
                                     this.Message_Label.Text = "Your Park Order Request has been Submitted!";
                                     Park_Exit_Order_time_out = 0;
@@ -121,8 +121,8 @@ namespace ValroDor
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
                                 // Convert the returned data to a string.
-                                string X = System.Text.Encoding.ASCII.GetString(response);
-                                if (X.Contains(this.ClienMobileNumber + "Park_Order_P2_Submitted"))
+                                string reply = System.Text.Encoding.ASCII.GetString(response);
+                                if (reply.Contains(this.ClienMobileNumber + "Park_Order_P2_Submitted"))
                                 {
                                     this.Message_Label.Text = "Your Park Order Request has been Submitted!";
                                     Park_Exit_Order_time_out = 0;
@@ -155,8 +155,8 @@ namespace ValroDor
                                 // Write the data to upload. 
                                 byte[] response = webClient.UploadData("http://carpark-service.example/carpark/Store.php", "POST", System.Text.Encoding.ASCII.GetBytes(data));
                                 // Convert the returned data to a string.
-                                string X = System.Text.Encoding.ASCII.GetString(response);
-                                if (X.Contains(this.ClienMobileNumber + "Exit_Order_Submitted"))
+                                string reply = System.Text.Encoding.ASCII.GetString(response);
+                                if (reply.Contains(this.ClienMobileNumber + "Exit_Order_Submitted"))
                                 {
                                     this.Message_Label.Text = "Your Exit Order Request has been Submitted!";
                                     Park_Exit_Order_time_out = 0;
@@ -284,7 +284,7 @@ namespace ValroDor
 
                                 if (Key[0].Contains("N") == false && Key[1].Contains("N") == false && Key[2].Contains("N") == false)
                                 {
-                                    if (A == true)
+                                    if (Showing_P1 == true)
                                     {
 
                                         IN_A = true;
@@ -338,7 +338,7 @@ namespace ValroDor
 
                                 if (Key[0].Contains("N") == false && Key[1].Contains("N") == false && Key[2].Contains("N") == false)
                                 {
-                                    if (A == false)
+                                    if (Showing_P1 == false)
                                     {
 
                                         IN_E = true;

@@ -20,7 +20,7 @@ namespace ValroDor
 {
     public partial class QList : ContentPage
     {
-        public Task<bool> CreatGrid(bool A)
+        public Task<bool> CreatGrid(bool Showing_P1)
         {
             var tcs = new TaskCompletionSource<bool>();
 
@@ -41,8 +41,8 @@ namespace ValroDor
                         int cntr_1 = 0;
                         int cntr_2 = 0;
 
-                        bool well_data_1 = false;
-                        bool well_data_2 = false;
+                        bool own_row_reached_1 = false;
+                        bool own_row_reached_2 = false;
 
                         bool display_sound = false;
 
@@ -465,13 +465,13 @@ namespace ValroDor
                                             store_status_1 = "Not_Started";
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_1 == false)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && own_row_reached_1 == false)
                                         {
                                             cntr_1 = cntr_1 + 1;
                                         }
                                         else if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
                                         {
-                                            well_data_1 = true;
+                                            own_row_reached_1 = true;
                                         }
 
                                         if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") == true && data[2].Contains("EXIT") == true)
@@ -709,13 +709,13 @@ namespace ValroDor
                                             store_status_2 = "Not_Started";
                                         }
 
-                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && well_data_2 == false)
+                                        if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("Ca_R") != true && data[2].Contains("EXIT") == true && own_row_reached_2 == false)
                                         {
                                             cntr_2 = cntr_2 + 1;
                                         }
                                         else if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber))
                                         {
-                                            well_data_2 = true;
+                                            own_row_reached_2 = true;
                                         }
 
                                         if (midReturn(a, "- Q_MobileNo=", "- Q_Name=").Replace("=", "").Contains(ClienMobileNumber) != true && midReturn(a, "- Order_Status=", "- Order_Cancel=").Contains("St_R") == true && data[2].Contains("EXIT") == true)
@@ -746,7 +746,7 @@ namespace ValroDor
 
                             if (Number_Found_P1 == true)
                             {
-                                A = true;
+                                Showing_P1 = true;
                                 if (En_Ar == true)
                                 {
                                     Message_Label.Text = "Your Car in Parking 1";
@@ -762,7 +762,7 @@ namespace ValroDor
 
                             if (Number_Found_P2 == true)
                             {
-                                A = false;
+                                Showing_P1 = false;
                                 if (En_Ar == true)
                                 {
                                     Message_Label.Text = "Your Car in Parking 2";
@@ -781,7 +781,7 @@ namespace ValroDor
 
 
 
-                        if (A == true)
+                        if (Showing_P1 == true)
                         {
                             if (En_Ar == true)
                             {
@@ -860,7 +860,7 @@ namespace ValroDor
                             if (En_Ar == true)
                             {
 
-                                if (A == true && P1_Data_Found == "1")
+                                if (Showing_P1 == true && P1_Data_Found == "1")
                                 {
                                     DataTable downloadString_2 = dataTable_1;
 
@@ -1115,7 +1115,7 @@ namespace ValroDor
                                 }
 
 
-                                if (A == false && P2_Data_Found == "1")
+                                if (Showing_P1 == false && P2_Data_Found == "1")
                                 {
                                     DataTable downloadString_2 = dataTable_2;
 
@@ -1368,7 +1368,7 @@ namespace ValroDor
                             else
                             {
 
-                                if (A == true && P1_Data_Found == "1")
+                                if (Showing_P1 == true && P1_Data_Found == "1")
                                 {
                                     DataTable downloadString_2 = dataTable_1;
 
@@ -1624,7 +1624,7 @@ namespace ValroDor
                                 }
 
 
-                                if (A == false && P2_Data_Found == "1")
+                                if (Showing_P1 == false && P2_Data_Found == "1")
                                 {
                                     DataTable downloadString_2 = dataTable_2;
 

@@ -30,18 +30,18 @@ namespace ValroDor
         private readonly Xamarin.Forms.Image _downloadedImage_1 = new Xamarin.Forms.Image();
         private readonly Xamarin.Forms.Image _downloadedImage_2 = new Xamarin.Forms.Image();
         private readonly Xamarin.Forms.Image _downloadedImage_3 = new Xamarin.Forms.Image();
-        string xamrainImageUrl_1 = "";
-        string xamarinImageName_1 = "";
-        string xamrainImageUrl_2 = "";
-        string xamarinImageName_2 = "";
-        string xamrainImageUrl_3 = "";
-        string xamarinImageName_3 = "";
+        string imageUrl_1 = "";
+        string imageName_1 = "";
+        string imageUrl_2 = "";
+        string imageName_2 = "";
+        string imageUrl_3 = "";
+        string imageName_3 = "";
         Grid myGrid_1 = new Grid();
         Grid myGrid_2 = new Grid();
         ActivityIndicator activity = new ActivityIndicator();
         public string ClienMobileNumber = "";
         public string ClienName = "";
-        public bool A = true;
+        public bool Showing_P1 = true;
         public bool En_Ar = true;
         public bool Finish_rotate = true;
         private DateTime Online_Refresh = DateTime.Now;
@@ -111,12 +111,12 @@ namespace ValroDor
 
             Vapolia.Lib.Ui.Gesture.SetSwipeLeftCommand(myScrollView, new Command(async () =>
             {
-                onTap();
+                onSwipe();
             }));
 
             Vapolia.Lib.Ui.Gesture.SetSwipeRightCommand(myScrollView, new Command(async () =>
             {
-                onTap();
+                onSwipe();
             }));
 
             //.***************************************************
@@ -127,7 +127,7 @@ namespace ValroDor
                     Stop_Program_Reading = true;
                     TTimer.Change(-1, -1);
 
-                    await InputBox_Online(Navigation, En_Ar);
+                    await Open_Online_Users_Win(Navigation, En_Ar);
 
                     Stop_Program_Reading = false;
                     TTimer.Dispose();
@@ -140,7 +140,7 @@ namespace ValroDor
             ////*************
             All_Users_Label.GestureRecognizers.Add(new TapGestureRecognizer()
             {
-                Command = new Command(Show_File_list)
+                Command = new Command(Open_All_Users_Win)
             });
 
             ////*************
@@ -199,14 +199,14 @@ namespace ValroDor
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
 
-                    Label p1_Device_ID_Label = new Label
+                    Label p1_Developer_Label = new Label
                     {
                         Text = " Developed by:",
                         FontSize = 12,
                         BackgroundColor = Color.LightBlue,
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
-                    Label p2_Device_ID_Label = new Label
+                    Label p2_Developer_Label = new Label
                     {
                         Text = "Jane Doe, +000-00-0000000",
                         FontSize = 12,
@@ -214,14 +214,14 @@ namespace ValroDor
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
 
-                    Label p1_Device_Type = new Label
+                    Label p1_Company_Label = new Label
                     {
                         Text = " Company:",
                         FontSize = 12,
                         BackgroundColor = Color.LightBlue,
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
-                    Label p2_Device_Type = new Label
+                    Label p2_Company_Label = new Label
                     {
                         Text = "Example Automation LLC",
                         FontSize = 12,
@@ -229,14 +229,14 @@ namespace ValroDor
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
 
-                    Label p1_OS_Version = new Label
+                    Label p1_Support_Label = new Label
                     {
                         Text = " For Support:",
                         FontSize = 12,
                         BackgroundColor = Color.LightGray,
                         HorizontalTextAlignment = TextAlignment.Start,
                     };
-                    Label p2_OS_Version = new Label
+                    Label p2_Support_Label = new Label
                     {
                         Text = "Contact: +000-0-0000000",
                         FontSize = 12,
@@ -246,12 +246,12 @@ namespace ValroDor
 
                     myGrid.Children.Add(p1_Label, 0, 0);
                     myGrid.Children.Add(p2_Label, 1, 0);
-                    myGrid.Children.Add(p1_Device_ID_Label, 0, 1);
-                    myGrid.Children.Add(p2_Device_ID_Label, 1, 1);
-                    myGrid.Children.Add(p1_Device_Type, 0, 2);
-                    myGrid.Children.Add(p2_Device_Type, 1, 2);
-                    myGrid.Children.Add(p1_OS_Version, 0, 3);
-                    myGrid.Children.Add(p2_OS_Version, 1, 3);
+                    myGrid.Children.Add(p1_Developer_Label, 0, 1);
+                    myGrid.Children.Add(p2_Developer_Label, 1, 1);
+                    myGrid.Children.Add(p1_Company_Label, 0, 2);
+                    myGrid.Children.Add(p2_Company_Label, 1, 2);
+                    myGrid.Children.Add(p1_Support_Label, 0, 3);
+                    myGrid.Children.Add(p2_Support_Label, 1, 3);
 
                     var frame_5 = new Frame
                     {
@@ -1121,14 +1121,14 @@ namespace ValroDor
             myGrid_2.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.3, GridUnitType.Star) });
 
             {
-                xamrainImageUrl_1 = "https://server.example/carpark/img/AppImage_1.png";
-                xamarinImageName_1 = "AppImage_1.png";
+                imageUrl_1 = "https://server.example/carpark/img/AppImage_1.png";
+                imageName_1 = "AppImage_1.png";
 
-                xamrainImageUrl_2 = "https://server.example/carpark/img/AppImage_2.png";
-                xamarinImageName_2 = "AppImage_2.png";
+                imageUrl_2 = "https://server.example/carpark/img/AppImage_2.png";
+                imageName_2 = "AppImage_2.png";
 
-                xamrainImageUrl_3 = "https://server.example/carpark/img/AppImage_3.png";
-                xamarinImageName_3 = "AppImage_3.png";
+                imageUrl_3 = "https://server.example/carpark/img/AppImage_3.png";
+                imageName_3 = "AppImage_3.png";
             }
 
             Device.StartTimer(new TimeSpan(0, 0, 2), () =>
@@ -1137,17 +1137,17 @@ namespace ValroDor
                 {
                     try
                     {
-                        byte[] downloadedImage_1 = await ImageService.DownloadImage(this.xamrainImageUrl_1);
-                        byte[] downloadedImage_2 = await ImageService.DownloadImage(this.xamrainImageUrl_2);
-                        byte[] downloadedImage_3 = await ImageService.DownloadImage(this.xamrainImageUrl_3);
+                        byte[] downloadedImage_1 = await ImageService.DownloadImage(this.imageUrl_1);
+                        byte[] downloadedImage_2 = await ImageService.DownloadImage(this.imageUrl_2);
+                        byte[] downloadedImage_3 = await ImageService.DownloadImage(this.imageUrl_3);
 
-                        ImageService.SaveToDisk(this.xamarinImageName_1, downloadedImage_1);
-                        ImageService.SaveToDisk(this.xamarinImageName_2, downloadedImage_2);
-                        ImageService.SaveToDisk(this.xamarinImageName_3, downloadedImage_3);
+                        ImageService.SaveToDisk(this.imageName_1, downloadedImage_1);
+                        ImageService.SaveToDisk(this.imageName_2, downloadedImage_2);
+                        ImageService.SaveToDisk(this.imageName_3, downloadedImage_3);
 
-                        _downloadedImage_1.Source = ImageService.GetFromDisk(this.xamarinImageName_1);
-                        _downloadedImage_2.Source = ImageService.GetFromDisk(this.xamarinImageName_2);
-                        _downloadedImage_3.Source = ImageService.GetFromDisk(this.xamarinImageName_3);
+                        _downloadedImage_1.Source = ImageService.GetFromDisk(this.imageName_1);
+                        _downloadedImage_2.Source = ImageService.GetFromDisk(this.imageName_2);
+                        _downloadedImage_3.Source = ImageService.GetFromDisk(this.imageName_3);
                     }
                     catch (Exception ex) { }
                 });
