@@ -402,10 +402,10 @@ namespace ValroDor
                              string clientName = "";
                              string[] Info_array = new string[3];
                              WebClient web_client = new WebClient();
-                             var Url_oi = "http://api.parking-operator.example/carpark/Check_Register.php";
-                             var Buffer_web = web_client.DownloadData(Url_oi);
+                             var Url_registered = "http://api.parking-operator.example/carpark/Check_Register.php";
+                             var Buffer_web = web_client.DownloadData(Url_registered);
                              System.Text.UTF8Encoding DecodeMe = new System.Text.UTF8Encoding();
-                             var items = web_client.DownloadString(Url_oi).Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                             var items = web_client.DownloadString(Url_registered).Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                              var htmlcontent = DecodeMe.GetString(Buffer_web);
                              var table = new System.Data.DataTable();
                              table.Columns.Clear();

@@ -17,8 +17,8 @@ namespace ValroDor
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WelcomePage : ContentPage
     {
-        public Label Foo { get; set; }
-        public Label Roo { get; set; }
+        public Label Wish_Label { get; set; }
+        public Label Moving_Title { get; set; }
         string mPhoneNumber;
         string mClintName;
         bool half;
@@ -31,7 +31,7 @@ namespace ValroDor
             InitializeComponent();
 
             CancellationTokenSource cts = new CancellationTokenSource();
-            Foo = new Label
+            Wish_Label = new Label
             {
                 FontSize = 17,
                 FontAttributes = FontAttributes.Bold,
@@ -42,7 +42,7 @@ namespace ValroDor
 
             };
 
-            Roo = new Label
+            Moving_Title = new Label
             {
                 FormattedText = Title_Label.FormattedText,
                 HorizontalTextAlignment = TextAlignment.Start,
@@ -50,23 +50,23 @@ namespace ValroDor
 
             };
 
-            StackLayout Rooo = new StackLayout
+            StackLayout Welcome_Stack = new StackLayout
             {
                 Padding = 5,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
 
-                Children = { Roo, Foo }
+                Children = { Moving_Title, Wish_Label }
             };
 
 
 
-            this.Content = Rooo;
+            this.Content = Welcome_Stack;
 
             Device.BeginInvokeOnMainThread(async () =>
             {
                 Execute = true;
-                await RotateElement(Roo, cts.Token);
+                await RotateElement(Moving_Title, cts.Token);
                 await CreateAndReadFile();
 
 
@@ -85,21 +85,21 @@ namespace ValroDor
                 await element.RotateTo(0, 0);
                 Device.StartTimer(TimeSpan.FromMilliseconds(10), () =>
                 {
-                    if (Foo.TranslationY < 0.6 * App.screenHeight)
+                    if (Wish_Label.TranslationY < 0.6 * App.screenHeight)
                     {
-                        if (Foo.TranslationY < 0.5 * App.screenHeight && half == false)
+                        if (Wish_Label.TranslationY < 0.5 * App.screenHeight && half == false)
                         {
-                            Foo.TranslationY += 50;
-                            Roo.TranslationY += 50;
+                            Wish_Label.TranslationY += 50;
+                            Moving_Title.TranslationY += 50;
                         }
                         else
                         {
                             half = true;
 
-                            Foo.TranslationX += 9.5;
-                            Roo.TranslationX += 9.5;
-                            Foo.TranslationY += 12.5;
-                            Roo.TranslationY += 12.5;
+                            Wish_Label.TranslationX += 9.5;
+                            Moving_Title.TranslationX += 9.5;
+                            Wish_Label.TranslationY += 12.5;
+                            Moving_Title.TranslationY += 12.5;
                         }
 
                         return Execute;
@@ -184,7 +184,7 @@ namespace ValroDor
                 Byte[] pageData = client.DownloadData(url);
                 UTF8Encoding utf8 = new UTF8Encoding();
                 string pageHtml = client.DownloadString(url);
-                string[] flavors = pageHtml.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                string[] pageParts = pageHtml.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 string ret = utf8.GetString(pageData);
                 bool Found = false;
 
@@ -193,14 +193,14 @@ namespace ValroDor
                     string f = ret.Substring(ret.IndexOf(" ** "));
                     f = f.Replace("[Car_Park_Users] -", "");
                     string[] seperator = { "<br>" };
-                    string[] userdas = f.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
+                    string[] users = f.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
 
                     for (int i = dataArr.Length - 1; i >= 0; i--)
                     {
                         dataArr[i] = "*";
                     }
 
-                    foreach (string s in userdas)
+                    foreach (string s in users)
                     {
                         if (s.Contains("Name") && s.Contains("MobileNo") && s.Contains("MobileNoAlt"))
                         {
