@@ -136,7 +136,7 @@ namespace ValroDor
                                 PIN_Snet_fr.IsVisible = true;
                                 ShowingTimer();
                                 Device.StartTimer(new TimeSpan(0, 0, 10),
-                                         (Func<bool>)(() =>
+                                         () =>
                                          {
                                              PIN_Snet.IsVisible = false;
                                              PIN_Snet_fr.IsVisible = false;
@@ -144,7 +144,7 @@ namespace ValroDor
                                              return false;
 
 
-                                         }));
+                                         });
                             }
                             else
                             {

@@ -96,7 +96,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -128,7 +128,7 @@ namespace ValroDor
                 // under the heading until the page is rebuilt.
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -155,7 +155,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -179,7 +179,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -206,7 +206,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -235,7 +235,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -259,7 +259,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],
@@ -284,7 +284,7 @@ namespace ValroDor
                 Debug.WriteLine("xx 5000 setErrors= MPV exp= " + ex.ToString());
                 Error_Label.FormattedText.Spans.Add(new Span
                 {
-                    Text = "Error " + ex.Message.ToString(),
+                    Text = "Error " + ex.Message,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.Orange,
                     Style = (Style)Resources["LabelStyle"],

@@ -83,7 +83,7 @@ namespace ValroDor
             };
 
             var activity = new ActivityIndicator();
-            double Indicator_size = new double();
+            double Indicator_size = 0;
             if (Device.RuntimePlatform == Device.iOS)
             {
                 Indicator_size = 2;
@@ -111,8 +111,8 @@ namespace ValroDor
             int num_park_order = 0;
             int num_exit_order = 0;
 
-            int Total_Parks = 000;
-            int Total_Exits = 000;
+            int Total_Parks = 0;
+            int Total_Exits = 0;
 
             chk_1.CheckChanged += async (s, e) =>
             {
@@ -221,15 +221,14 @@ namespace ValroDor
                                 }
                                 lblData.Text = "[Daily Park Orders=" + num_park_order.ToString() + "], [Daily Exit Orders=" + num_exit_order.ToString()+ "]";
 
-                                var uDt = dt_1;
-                                var dtArray = new string[uDt.Rows.Count, uDt.Columns.Count];
+                                var dtArray = new string[dt_1.Rows.Count, dt_1.Columns.Count];
                                 int dt_num_rows = 0;
                                 int dt_num_columns = 0;
 
-                                for (int rw = 0; rw < uDt.Rows.Count; rw++)
+                                for (int rw = 0; rw < dt_1.Rows.Count; rw++)
                                 {
-                                    DataRow rr = uDt.Rows[rw];
-                                    for (int cl = 0; cl < uDt.Columns.Count; cl++)
+                                    DataRow rr = dt_1.Rows[rw];
+                                    for (int cl = 0; cl < dt_1.Columns.Count; cl++)
                                     {
                                         string st = Convert.ToString(rr[cl]);
                                         dtArray[rw, cl] = st;
@@ -411,15 +410,14 @@ namespace ValroDor
 
                                     lblData.Text = "Total Parks Orders: =" + Total_Parks.ToString() + ", Total Exits Orders: =" + Total_Exits.ToString();
 
-                                    var uDt = dt_2;
-                                    var dtArray = new string[uDt.Rows.Count, uDt.Columns.Count];
+                                    var dtArray = new string[dt_2.Rows.Count, dt_2.Columns.Count];
                                     int dt_num_rows = 0;
                                     int dt_num_columns = 0;
 
-                                    for (int rw = 0; rw < uDt.Rows.Count; rw++)
+                                    for (int rw = 0; rw < dt_2.Rows.Count; rw++)
                                     {
-                                        DataRow rr = uDt.Rows[rw];
-                                        for (int cl = 0; cl < uDt.Columns.Count; cl++)
+                                        DataRow rr = dt_2.Rows[rw];
+                                        for (int cl = 0; cl < dt_2.Columns.Count; cl++)
                                         {
                                             string st = Convert.ToString(rr[cl]);
                                             dtArray[rw, cl] = st;
@@ -529,7 +527,7 @@ namespace ValroDor
         private async void Exit_Btn_Clicked(object s, EventArgs e)
         {
             Stop_Program_Reading = false;
-            TTimer = new System.Threading.Timer(new TimerCallback(ScheduleWebRequest), null, 100, 4000);
+            TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 100, 4000);
             await Navigation.PopPopupAsync();
         }
 

@@ -272,20 +272,19 @@ namespace ValroDor
 
                         }
 
-                        var myDataTable= Table_Results;
                         // The summary text is updated on every parsed response, even when no one
                         // is online.
                         lblData.Text = "Online Users = (" + Num_Online_Users.ToString() + "), Total App Users = ("+ total_App_users.ToString() + "), Daily Users = (" + Daily_Users.ToString() + "), Total Accesses =(" + num_access.ToString() + ")" ;
                         // The table is copied into a plain array so the grid can be built by
                         // index. Row 0 of the array is the header.
-                        string[,] myStringArray = new string[myDataTable.Rows.Count, myDataTable.Columns.Count];
+                        string[,] myStringArray = new string[Table_Results.Rows.Count, Table_Results.Columns.Count];
                         int total_row=0;
                         int total_col=0;
-                        for (int i = 0; i < myDataTable.Rows.Count; i++)
+                        for (int i = 0; i < Table_Results.Rows.Count; i++)
                         {
-                            DataRow myRow = myDataTable.Rows[i];
+                            DataRow myRow = Table_Results.Rows[i];
 
-                            for (int j = 0; j < myDataTable.Columns.Count; j++)
+                            for (int j = 0; j < Table_Results.Columns.Count; j++)
                             {
 
                                 var stringValue = Convert.ToString(myRow[j]);

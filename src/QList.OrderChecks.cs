@@ -58,7 +58,7 @@ namespace ValroDor
 
                         string[] singleWordsArray1 = b.Split(separator1, StringSplitOptions.RemoveEmptyEntries);
 
-                        for (int i = wd.Length - 1; i >= 0; i += -1)
+                        for (int i = wd.Length - 1; i >= 0; i--)
                         {
                             wd[i] = "*"; //Mean No Cancel Order Request
                         }
@@ -187,7 +187,7 @@ namespace ValroDor
 
                         string[] singleWordsArray1 = b.Split(separator1, StringSplitOptions.RemoveEmptyEntries);
 
-                        for (int i = wd.Length - 1; i >= 0; i += -1)
+                        for (int i = wd.Length - 1; i >= 0; i--)
                         {
                             wd[i] = "*"; //Mean No Park / Order Request
                         }
@@ -361,7 +361,7 @@ namespace ValroDor
 
                         string[] singleWordsArray1 = b.Split(separator1, StringSplitOptions.RemoveEmptyEntries);
 
-                        for (int i = wd.Length - 1; i >= 0; i += -1)
+                        for (int i = wd.Length - 1; i >= 0; i--)
                         {
                             wd[i] = "*"; //Mean No Park / Exit Order Request
                         }

@@ -862,9 +862,6 @@ namespace ValroDor
 
                                 if (Showing_P1 == true && P1_Data_Found == "1")
                                 {
-                                    DataTable downloadString_2 = dataTable_1;
-
-
                                     if (En_Ar == true)
                                     {
                                         Main_Label.Text = "SHOWING PARKING (1) Q LIST";
@@ -878,15 +875,15 @@ namespace ValroDor
 
                                     Main_Label.BackgroundColor = Color.RoyalBlue;
 
-                                    string[,] arry_2 = new string[downloadString_2.Rows.Count, downloadString_2.Columns.Count];
+                                    string[,] arry_2 = new string[dataTable_1.Rows.Count, dataTable_1.Columns.Count];
 
                                     int cnt_1 = 0;
                                     int cnt_2 = 0;
 
-                                    for (int i = 0; i < downloadString_2.Rows.Count; i++)
+                                    for (int i = 0; i < dataTable_1.Rows.Count; i++)
                                     {
-                                        DataRow dr = downloadString_2.Rows[i];
-                                        for (int j = 0; j < downloadString_2.Columns.Count; j++)
+                                        DataRow dr = dataTable_1.Rows[i];
+                                        for (int j = 0; j < dataTable_1.Columns.Count; j++)
                                         {
                                             string myfield = Convert.ToString(dr[j]);
 
@@ -1117,8 +1114,6 @@ namespace ValroDor
 
                                 if (Showing_P1 == false && P2_Data_Found == "1")
                                 {
-                                    DataTable downloadString_2 = dataTable_2;
-
                                     if (En_Ar == true)
                                     {
                                         Main_Label.Text = "SHOWING PARKING (2) Q LIST";
@@ -1132,15 +1127,15 @@ namespace ValroDor
 
                                     Main_Label.BackgroundColor = Color.Crimson;
 
-                                    string[,] arry_3 = new string[downloadString_2.Rows.Count, downloadString_2.Columns.Count];
+                                    string[,] arry_3 = new string[dataTable_2.Rows.Count, dataTable_2.Columns.Count];
 
                                     int cnt_1 = 0;
                                     int cnt_2 = 0;
 
-                                    for (int i = 0; i < downloadString_2.Rows.Count; i++)
+                                    for (int i = 0; i < dataTable_2.Rows.Count; i++)
                                     {
-                                        DataRow dr = downloadString_2.Rows[i];
-                                        for (int j = 0; j < downloadString_2.Columns.Count; j++)
+                                        DataRow dr = dataTable_2.Rows[i];
+                                        for (int j = 0; j < dataTable_2.Columns.Count; j++)
                                         {
                                             string myfield = Convert.ToString(dr[j]);
 
@@ -1370,9 +1365,6 @@ namespace ValroDor
 
                                 if (Showing_P1 == true && P1_Data_Found == "1")
                                 {
-                                    DataTable downloadString_2 = dataTable_1;
-
-
                                     if (En_Ar == true)
                                     {
                                         Main_Label.Text = "SHOWING PARKING (1) Q LIST";
@@ -1386,15 +1378,15 @@ namespace ValroDor
 
                                     Main_Label.BackgroundColor = Color.RoyalBlue;
 
-                                    string[,] arry_2 = new string[downloadString_2.Rows.Count, downloadString_2.Columns.Count];
+                                    string[,] arry_2 = new string[dataTable_1.Rows.Count, dataTable_1.Columns.Count];
 
                                     int cnt_1 = 0;
                                     int cnt_2 = 0;
 
-                                    for (int i = 0; i < downloadString_2.Rows.Count; i++)
+                                    for (int i = 0; i < dataTable_1.Rows.Count; i++)
                                     {
-                                        DataRow dr = downloadString_2.Rows[i];
-                                        for (int j = 0; j < downloadString_2.Columns.Count; j++)
+                                        DataRow dr = dataTable_1.Rows[i];
+                                        for (int j = 0; j < dataTable_1.Columns.Count; j++)
                                         {
                                             string myfield = Convert.ToString(dr[j]);
 
@@ -1626,8 +1618,6 @@ namespace ValroDor
 
                                 if (Showing_P1 == false && P2_Data_Found == "1")
                                 {
-                                    DataTable downloadString_2 = dataTable_2;
-
                                     if (En_Ar == true)
                                     {
                                         Main_Label.Text = "SHOWING PARKING (2) Q LIST";
@@ -1641,15 +1631,15 @@ namespace ValroDor
 
                                     Main_Label.BackgroundColor = Color.Crimson;
 
-                                    string[,] arry_3 = new string[downloadString_2.Rows.Count, downloadString_2.Columns.Count];
+                                    string[,] arry_3 = new string[dataTable_2.Rows.Count, dataTable_2.Columns.Count];
 
                                     int cnt_1 = 0;
                                     int cnt_2 = 0;
 
-                                    for (int i = 0; i < downloadString_2.Rows.Count; i++)
+                                    for (int i = 0; i < dataTable_2.Rows.Count; i++)
                                     {
-                                        DataRow dr = downloadString_2.Rows[i];
-                                        for (int j = 0; j < downloadString_2.Columns.Count; j++)
+                                        DataRow dr = dataTable_2.Rows[i];
+                                        for (int j = 0; j < dataTable_2.Columns.Count; j++)
                                         {
                                             string myfield = Convert.ToString(dr[j]);
 
@@ -2101,7 +2091,7 @@ namespace ValroDor
             catch (WebException e)
             {
                 TTimer.Dispose();
-                TTimer = new System.Threading.Timer(new System.Threading.TimerCallback(ScheduleWebRequest), null, 1000, 4000);
+                TTimer = new System.Threading.Timer(ScheduleWebRequest, null, 1000, 4000);
                 Stop_Program_Reading = true;
                 if (NoTry < 4)
                 {

@@ -125,7 +125,7 @@ namespace ValroDor
                 Command = new Command(async () =>
                 {
                     Stop_Program_Reading = true;
-                    TTimer.Change(-1, -1);
+                    TTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
                     await Open_Online_Users_Win(Navigation, En_Ar);
 
@@ -330,7 +330,7 @@ namespace ValroDor
                 Command = new Command(async () =>
                 {
                     Stop_Program_Reading = true;
-                    TTimer.Change(-1, -1);
+                    TTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
                     FormattedString fs = new FormattedString();
 
@@ -525,7 +525,7 @@ namespace ValroDor
                 Command = new Command(async () =>
                 {
                     Stop_Program_Reading = true;
-                    TTimer.Change(-1, -1);
+                    TTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
                     FormattedString fs = new FormattedString();
 
@@ -936,7 +936,7 @@ namespace ValroDor
                 Command = new Command(async () =>
                 {
                     Stop_Program_Reading = true;
-                    TTimer.Change(-1, -1);
+                    TTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
                     await Camera_Stream(Navigation);
 
